@@ -1236,9 +1236,9 @@ namespace Sybenex.ServiceAgent.Controller
                 structMessage[] structMessageList = new structMessage[1];
 
                 structMessageList[0].Initialize();
-                structMessageList[0].lCommand = (int)SYBENEX_CONTROL_COMMAND.SEND_RAW_CMD;
+                structMessageList[0].lCommand = (int)SYBENEX_CONTROL_COMMAND.SEND_RAW_COMMAND;
                 structMessageList[0].lSourceNum = lDeviceID;
-                // The raw command text rides in strCommand, alongside the SEND_RAW_CMD code and
+                // The raw command text rides in strCommand, alongside the SEND_RAW_COMMAND code and
                 // the device ID.
                 structMessageList[0].strCommand = strCommand;
 
@@ -1280,7 +1280,7 @@ namespace Sybenex.ServiceAgent.Controller
             {
                 structMessage[] structMessageList = new structMessage[1];
                 structMessageList[0].Initialize();
-                structMessageList[0].lCommand = (int)SYBENEX_CONTROL_COMMAND.SET_PRESET;
+                structMessageList[0].lCommand = (int)SYBENEX_CONTROL_COMMAND.PRESET_SET;
                 // The preset number travels in the lSourceNum field.
                 structMessageList[0].lSourceNum = lPresetNumber;
 
@@ -1322,8 +1322,8 @@ namespace Sybenex.ServiceAgent.Controller
             {
                 structMessage[] structMessageList = new structMessage[1];
                 structMessageList[0].Initialize();
-                // The preset number travels in lSourceNum, alongside the MOVETO_PRESET code.
-                structMessageList[0].lCommand = (int)SYBENEX_CONTROL_COMMAND.MOVETO_PRESET;
+                // The preset number travels in lSourceNum, alongside the PRESET code.
+                structMessageList[0].lCommand = (int)SYBENEX_CONTROL_COMMAND.PRESET;
                 structMessageList[0].lSourceNum = lPresetNumber;
 
                 TRESULT tRetVal = objController.ExecuteCommand(structMessageList);

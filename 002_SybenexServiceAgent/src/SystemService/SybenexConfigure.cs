@@ -17,7 +17,7 @@ namespace Sybenex.ServiceAgent.SystemService
     /// <summary>
     /// This is a COM component which will offer services of System to its clients. The clients will use this component for accessing Device.
     /// </summary>
-    [ComSourceInterfaces(typeof(SystemService.ISybenexConfigure))]
+    [ComSourceInterfaces(typeof(ISybenexConfigCallback))]
     [Guid("0B9A8369-2FD8-406c-BF64-7811EE0DD3A0")]
     [ComVisible(true)]
     public class SybenexConfigure: ISybenexConfigure, IServiceCallBack

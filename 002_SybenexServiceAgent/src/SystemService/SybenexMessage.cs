@@ -65,12 +65,12 @@ namespace Sybenex.ServiceAgent.SystemService
 
                 IRuntimeData irdMngServObj = null;
 
-                if (mRuntimeDataCollection.GetData(typeof(ManageServer).ToString(), out irdMngServObj) != TRESULT.TRESULT_SUCCESS)
+                if (mRuntimeDataCollection.GetData(typeof(ManageServer).ToString(), ref irdMngServObj) != TRESULT.TRESULT_SUCCESS)
                 {
                     m_objManageServer = new Sybenex.ServiceAgent.SystemService.ManageServer();
 
                     mRuntimeDataCollection.AddData(((ManageServer)m_objManageServer).DataType, ((ManageServer)m_objManageServer));
-                    mRuntimeDataCollection.GetData(((ManageServer)m_objManageServer).DataType, out irdMngServObj);
+                    mRuntimeDataCollection.GetData(((ManageServer)m_objManageServer).DataType, ref irdMngServObj);
                 }
 
                 if (irdMngServObj == null)
@@ -290,7 +290,7 @@ namespace Sybenex.ServiceAgent.SystemService
                     queryData.Item = m_objXMLHandler.FormXMLQuery(strQueryXML, "LogMessages");
                     
 
-                    bRetVal = SybenexXmlSerializeHelper.SerializeToXmlString(queryData, out strSerializedResult);
+                    bRetVal = SybenexXmlSerializeHelper.SerializeToXmlString(queryData, ref strSerializedResult);
 
                     // Check for Serialization Status
                     if ((bRetVal != true) || (strSerializedResult == null))
