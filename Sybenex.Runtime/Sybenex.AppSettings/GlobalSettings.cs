@@ -45,7 +45,7 @@ namespace Sybenex.AppSettings
                     binding.MaxBufferSize = int.MaxValue;
                     binding.MaxBufferPoolSize = int.MaxValue;
                     binding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
-                    binding.SendTimeout = TimeSpan.FromSeconds(30);
+                    binding.SendTimeout = TimeSpan.FromSeconds(10);
                     binding.ReceiveTimeout = TimeSpan.MaxValue;
                     return binding;
                 }

@@ -53,34 +53,94 @@ namespace Sybenex.FoundationServiceAgent.SybenexServices
         {
         }
 
+        /// <summary>
+        /// A call that fails on the transport leaves the proxy closed, so that its owner sees
+        /// the link is gone and makes a new one; the failure still reaches the caller.
+        /// </summary>
+        private void Drop(Exception ex)
+        {
+            if (!(ex is FaultException))
+            {
+                Abort();
+            }
+        }
+
         public CUserDetails Login(SessionData objSessionData)
         {
-            return Channel.Login(objSessionData);
+            try
+            {
+                return Channel.Login(objSessionData);
+            }
+            catch (Exception ex)
+            {
+                Drop(ex);
+                throw;
+            }
         }
 
         public TRESULT LogOff(string strClientId)
         {
-            return Channel.LogOff(strClientId);
+            try
+            {
+                return Channel.LogOff(strClientId);
+            }
+            catch (Exception ex)
+            {
+                Drop(ex);
+                throw;
+            }
         }
 
         public bool IsAlive(string strClientId)
         {
-            return Channel.IsAlive(strClientId);
+            try
+            {
+                return Channel.IsAlive(strClientId);
+            }
+            catch (Exception ex)
+            {
+                Drop(ex);
+                throw;
+            }
         }
 
         public TRESULT Subscribe(RequestData objRequestData)
         {
-            return Channel.Subscribe(objRequestData);
+            try
+            {
+                return Channel.Subscribe(objRequestData);
+            }
+            catch (Exception ex)
+            {
+                Drop(ex);
+                throw;
+            }
         }
 
         public TRESULT Unsubscribe(RequestData objRequestData)
         {
-            return Channel.Unsubscribe(objRequestData);
+            try
+            {
+                return Channel.Unsubscribe(objRequestData);
+            }
+            catch (Exception ex)
+            {
+                Drop(ex);
+                throw;
+            }
         }
 
         public void Request(RequestData objRequestData)
         {
-            Channel.Request(objRequestData);
+            try
+            {
+                Channel.Request(objRequestData);
+            }
+            catch (Exception ex)
+            {
+                Drop(ex);
+                throw;
+            }
         }
     }
 }

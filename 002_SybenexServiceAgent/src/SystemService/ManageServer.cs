@@ -1042,6 +1042,10 @@ namespace Sybenex.ServiceAgent.SystemService
                 {
                     mServerConectionThread.Start();
                 }
+                if (!mServerDisconnectThread.isThreadRunning)
+                {
+                    mServerDisconnectThread.Start();
+                }
 
                 // Reset the Login Wait Event
                 mConnectWaitEvent.Reset();

@@ -1,0 +1,41 @@
+// Stand-in for the product server: a plain console program that lets the service agent run.
+// It hosts the session service net.tcp://127.0.0.1:<port>/SybenexServices on this machine only,
+// keeps its users in ServerData.xml and answers from its own state.
+using System;
+using System.IO;
+using System.ServiceModel;
+using System.Threading;
+using Sybenex.AppSettings;
+using Sybenex.FoundationServiceAgent.SybenexServices;
+
+namespace Sybenex.Stubs.Server
+{
+    public static class Program
+    {
+        /// <summary>
+        /// SybenexServer --port N [--data ServerData.xml]
+        /// </summary>
+        public static int Main(string[] args)
+        {
+            int iPort = 8090;
+            string strData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerData.xml");
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                switch (args[i])
+                {
+                    case "--port": iPort = int.Parse(args[i + 1]); break;
+                    case "--data": strData = args[i + 1]; break;
+                    default: Console.Error.WriteLine("Unknown option " + args[i]); return 2;
+                }
+            }
+
+            ServerService service = new ServerService(new ServerData(strData));
+            ServiceHost host = new ServiceHost(service);
+            host.AddServiceEndpoint(typeof(IServerService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iPort + "/SybenexServices");
+            host.Open();
+            Console.WriteLine("SybenexServer listening on 127.0.0.1:" + iPort);
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+    }
+}

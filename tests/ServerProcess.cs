@@ -1,0 +1,100 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Sybenex.Runtime.Types;
+using Sybenex.ServiceAgent.Session;
+using Xunit;
+
+namespace Sybenex.Tests
+{
+    /// <summary>
+    /// Runs the stand-in product server (stubs/SybenexServer) in a process of its own, on free
+    /// ports of this machine.
+    /// </summary>
+    public sealed class ServerProcess : IDisposable
+    {
+        private Process m_process;
+        public readonly int Port = FreePort();
+
+        public ServerProcess()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            Start();
+        }
+
+        public static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Start()
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "SybenexServer.exe --port " + Port);
+            info.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            m_process = Process.Start(info);
+            string line;
+            while ((line = m_process.StandardOutput.ReadLine()) != null && !line.StartsWith("SybenexServer listening"))
+            {
+            }
+            Assert.NotNull(line);
+            Thread drain = new Thread(() => { while (m_process.StandardOutput.ReadLine() != null) { } });
+            drain.IsBackground = true;
+            drain.Start();
+        }
+
+        public void Stop()
+        {
+            if (m_process != null && !m_process.HasExited)
+            {
+                m_process.Kill();
+                m_process.WaitForExit();
+            }
+        }
+
+        public void Dispose()
+        {
+            Stop();
+        }
+
+        /// <summary>
+        /// The connect XML of a user, with the controller at controllerPort.
+        /// </summary>
+        public string ConnectXml(string user, string password, int controllerPort)
+        {
+            return "<SessionConnectInfo><ServerConnectInfo><IPAddress>127.0.0.1</IPAddress><PortNumber>" + Port + "</PortNumber>" +
+                "<UserName>" + user + "</UserName><Password>" + password + "</Password><WorkstationName>tests</WorkstationName></ServerConnectInfo>" +
+                "<ControllerConnectInfo><IPAddress>127.0.0.1</IPAddress><PortNumber>" + controllerPort + "</PortNumber></ControllerConnectInfo></SessionConnectInfo>";
+        }
+
+        /// <summary>
+        /// A session of its own front end, logged on as the operator.
+        /// </summary>
+        public SybenexSession LogOn(out IEnumRuntimeData runtimeData)
+        {
+            runtimeData = new RuntimeDataCollection();
+            SybenexSession session = new SybenexSession();
+            Assert.Equal(TRESULT.TR_OK, session.Initialize(ref runtimeData));
+            Assert.Equal(TRESULT.TR_OK, session.Connect(ConnectXml("operator", "operator", 0)));
+            return session;
+        }
+
+        /// <summary>
+        /// Takes the session's sub-service of that type.
+        /// </summary>
+        public static T Service<T>(SybenexSession session, SESSION_TYPE type)
+        {
+            object service;
+            Assert.Equal(TRESULT.TR_OK, session.GetObject(type, out service));
+            return (T)service;
+        }
+    }
+}

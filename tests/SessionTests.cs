@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Concurrent;
+using System.Data;
+using Sybenex.Runtime.Types;
+using Sybenex.ServiceAgent;
+using Sybenex.ServiceAgent.Session;
+using Xunit;
+
+namespace Sybenex.Tests
+{
+    public class SessionTests : IClassFixture<ServerProcess>
+    {
+        private readonly ServerProcess m_server;
+
+        public SessionTests(ServerProcess server)
+        {
+            m_server = server;
+        }
+
+        private static SybenexSession NewSession()
+        {
+            IEnumRuntimeData runtimeData = new RuntimeDataCollection();
+            SybenexSession session = new SybenexSession();
+            Assert.Equal(TRESULT.TR_OK, session.Initialize(ref runtimeData));
+            return session;
+        }
+
+        [Fact]
+        public void FrontEndLogsOnReadsTheUserAndLogsOff()
+        {
+            SybenexSession session = NewSession();
+            BlockingCollection<SYBENEX_SERVER_STATUS> statuses = new BlockingCollection<SYBENEX_SERVER_STATUS>();
+            Assert.Equal(TRESULT.TR_OK, session.SubscribeForServerStatusCallback(statuses.Add));
+
+            Assert.Equal(TRESULT.TR_OK, session.Connect(m_server.ConnectXml("operator", "operator", 0)));
+            ISybenexSession user = session;
+            Assert.Equal(7, user.UserID);
+            Assert.Equal("Operator", user.UserClass);
+            Assert.Equal("1234", user.PinNumber);
+            Assert.Equal("Monitor 1", user.MonitorName);
+            Assert.Equal(1, user.MonitorNumber);
+            Assert.Equal("1.0", user.ServerVersion);
+            Assert.Equal(1033, user.LanguageID);
+            Assert.Equal(3, session.WorkstationID);
+            Assert.Equal(2, session.VideoOutputID);
+
+            DataSet privileges, layouts, smartParts;
+            Assert.Equal(TRESULT.TR_OK, session.GetUserPrivileges(out privileges));
+            Assert.Equal("Switch", privileges.Tables[0].Rows[0]["Name"]);
+            Assert.Equal(TRESULT.TR_OK, session.GetLayoutSmartpartInfo(out layouts, out smartParts));
+            Assert.Equal("Quad", layouts.Tables[0].Rows[0]["Name"]);
+            Assert.Equal("Alarms", smartParts.Tables[0].Rows[0]["Name"]);
+
+            Assert.Equal(TRESULT.TR_OK, session.Disconnect());
+            Assert.Equal(TRESULT.TR_POINTER_IS_NULL, session.GetUserPrivileges(out privileges));
+            Assert.Equal(TRESULT.TR_OK, session.CleanUp());
+
+            Assert.Equal(SYBENEX_SERVER_STATUS.CONNECTED, Next(statuses));
+            Assert.Equal(SYBENEX_SERVER_STATUS.DISCONNECTED, Next(statuses));
+        }
+
+        [Fact]
+        public void ConnectXmlTheSchemaRejects()
+        {
+            SybenexSession session = NewSession();
+            Assert.Equal(TRESULT.TR_INVALID_XML, session.Connect("<SessionConnectInfo><ServerConnectInfo><IPAddress>127.0.0.1</IPAddress></ServerConnectInfo></SessionConnectInfo>"));
+            Assert.Equal(TRESULT.TR_INVALID_XML, session.Connect("<Unknown/>"));
+        }
+
+        [Fact]
+        public void WrongPasswordKeepsNoUser()
+        {
+            SybenexSession session = NewSession();
+            Assert.Equal(TRESULT.TR_E_INVALIDUSER, session.Connect(m_server.ConnectXml("operator", "wrong", 0)));
+            Assert.Equal(0, ((ISybenexSession)session).UserID);
+            Assert.Null(((ISybenexSession)session).UserClass);
+        }
+
+        [Fact]
+        public void SecondLogOnInOneProcessLogsOffAgain()
+        {
+            SybenexSession session = NewSession();
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(TRESULT.TR_OK, session.Connect(m_server.ConnectXml("operator", "operator", 0)));
+                Assert.Equal(TRESULT.TR_OK, session.Disconnect());
+            }
+        }
+
+        [Fact]
+        public void ReconnectsWhenTheServerComesBack()
+        {
+            SybenexSession session = NewSession();
+            BlockingCollection<SYBENEX_SERVER_STATUS> statuses = new BlockingCollection<SYBENEX_SERVER_STATUS>();
+            session.SubscribeForServerStatusCallback(statuses.Add);
+            Assert.Equal(TRESULT.TR_OK, session.Connect(m_server.ConnectXml("supervisor", "supervisor", 0)));
+            Assert.Equal(SYBENEX_SERVER_STATUS.CONNECTED, Next(statuses));
+
+            m_server.Stop();
+            Assert.Equal(SYBENEX_SERVER_STATUS.DISCONNECTED, Next(statuses));
+            Assert.Equal(SYBENEX_SERVER_STATUS.RECONNECTING, Next(statuses));
+            m_server.Start();
+            Assert.Equal(SYBENEX_SERVER_STATUS.CONNECTED, Next(statuses));
+            Assert.Equal(8, ((ISybenexSession)session).UserID);
+            Assert.Equal(TRESULT.TR_OK, session.Disconnect());
+        }
+
+        private static SYBENEX_SERVER_STATUS Next(BlockingCollection<SYBENEX_SERVER_STATUS> statuses)
+        {
+            SYBENEX_SERVER_STATUS status;
+            Assert.True(statuses.TryTake(out status, TimeSpan.FromSeconds(60)), "no server status callback");
+            return status;
+        }
+    }
+}
