@@ -77,7 +77,14 @@ namespace Sybenex.Runtime.Types
         SetClientsLogLevel,
         GetLogData,
         SendLogData,
-        SendAuditLogData
+        SendAuditLogData,
+        GET_STATIC_DATA,
+        GET_DEVICE_LIST,
+        GET_STATUS_LIST,
+        GET_EVENT_LIST,
+        GET_DEVICE_PROCEDURE_LIST,
+        SYSTEM_COLD_BOOT,
+        SYSTEM_WARM_BOOT
     }
 
     /// <summary>
@@ -288,6 +295,7 @@ namespace Sybenex.Runtime.Types
     /// operation, request and instance ids.
     /// </summary>
     [DataContract]
+    [KnownType(typeof(Sybenex.Common.Types.StatusUpdateDataSet))]
     public class ResponseData
     {
         [DataMember] public string ClientId;

@@ -30,6 +30,8 @@ namespace Sybenex.Stubs.Server
             }
 
             ServerService service = new ServerService(new ServerData(strData));
+            new StatusService(service);
+            new MessageService(service);
             ServiceHost host = new ServiceHost(service);
             host.AddServiceEndpoint(typeof(IServerService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iPort + "/SybenexServices");
             host.Open();

@@ -19,6 +19,37 @@ namespace Sybenex.Stubs.Server
             m_root = XDocument.Load(strPath).Root;
         }
 
+        public XElement Root
+        {
+            get { return m_root; }
+        }
+
+        /// <summary>
+        /// The text of the first element of that local name in a payload, or null.
+        /// </summary>
+        public static string Value(XElement payload, string strName)
+        {
+            XElement element = payload == null ? null : payload.DescendantsAndSelf().FirstOrDefault(e => e.Name.LocalName == strName);
+            return element == null ? null : element.Value;
+        }
+
+        /// <summary>
+        /// A request's XML payload, or null when it has none.
+        /// </summary>
+        public static XElement Payload(RequestData request)
+        {
+            return string.IsNullOrEmpty(request.Data) ? null : XElement.Parse(request.Data);
+        }
+
+        /// <summary>
+        /// The arguments a request carries as Data/GetData/Query strings.
+        /// </summary>
+        public static string[] Arguments(RequestData request)
+        {
+            XElement payload = Payload(request);
+            return payload == null ? new string[0] : payload.Descendants().Where(e => e.Name.LocalName == "string").Select(e => e.Value).ToArray();
+        }
+
         public string ServerVersion
         {
             get { return (string)m_root.Attribute("ServerVersion"); }

@@ -196,7 +196,7 @@ namespace Sybenex.ServiceAgent.SystemService
             if (strXML.StartsWith("<?xml"))
             {
                 int iIdx = strXML.IndexOf("\"?>");
-                if (0 != iIdx)
+                if (iIdx > 0)
                 {
                     // The 3 covers the "\"?>" terminator itself, so everything up to and including
                     // the end of the declaration is dropped.

@@ -207,50 +207,226 @@ namespace Sybenex.ServiceAgent.SystemService
         #region Request
 
         /// <summary>
-        /// These request methods do no work: each reports success with request id 0, so no response
-        /// will arrive for them.
+        /// Each request goes to the server's system service with its arguments as the payload;
+        /// its answer arrives through OnSybenexSystemCallback with the same request id.
         /// </summary>
         public TRESULT GetStaticData(long lType, string strQueryXML, out long lRequestID)
         {
             lRequestID = 0;
-            return TRESULT.TSR_SUCCESS;
+            try
+            {
+                RequestData objRequestData = new RequestData();
+                objRequestData.ClientID = ClientID;
+                objRequestData.ServiceID = SESSION_TYPE.DISTRIBUTION;
+                objRequestData.OperationName = FUNCTION_TYPE.GET_STATIC_DATA;
+                GetData objArguments = new GetData();
+                objArguments.Query = new string[] { lType.ToString(), strQueryXML };
+                Data objData = new Data();
+                objData.Item = objArguments;
+                string strData = null;
+                if (!SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strData))
+                {
+                    Log("GetStaticData", SYBENEX_LOG_TYPE.ERROR, "Serialization failed");
+                    return TRESULT.SERIALIZE_FAILED;
+                }
+                objRequestData.Data = strData;
+
+                TRESULT trResult = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (trResult != TRESULT.TSR_SUCCESS)
+                {
+                    Log("GetStaticData", SYBENEX_LOG_TYPE.ERROR, "GetStaticData execution failed");
+                    return trResult;
+                }
+                return TRESULT.TSR_SUCCESS;
+            }
+            catch (Exception ex)
+            {
+                Log("GetStaticData", SYBENEX_LOG_TYPE.FATAL, "GetStaticData function execution failed :: " + ex.Message);
+                return TRESULT.TSR_FAILURE;
+            }
         }
 
         public TRESULT GetDeviceList(out long lRequestID)
         {
             lRequestID = 0;
-            return TRESULT.TSR_SUCCESS;
+            try
+            {
+                RequestData objRequestData = new RequestData();
+                objRequestData.ClientID = ClientID;
+                objRequestData.ServiceID = SESSION_TYPE.DISTRIBUTION;
+                objRequestData.OperationName = FUNCTION_TYPE.GET_DEVICE_LIST;
+
+                TRESULT trResult = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (trResult != TRESULT.TSR_SUCCESS)
+                {
+                    Log("GetDeviceList", SYBENEX_LOG_TYPE.ERROR, "GetDeviceList execution failed");
+                    return trResult;
+                }
+                return TRESULT.TSR_SUCCESS;
+            }
+            catch (Exception ex)
+            {
+                Log("GetDeviceList", SYBENEX_LOG_TYPE.FATAL, "GetDeviceList function execution failed :: " + ex.Message);
+                return TRESULT.TSR_FAILURE;
+            }
         }
 
         public TRESULT GetStatusList(long lDeviceType, out long lRequestID)
         {
             lRequestID = 0;
-            return TRESULT.TSR_SUCCESS;
+            try
+            {
+                RequestData objRequestData = new RequestData();
+                objRequestData.ClientID = ClientID;
+                objRequestData.ServiceID = SESSION_TYPE.DISTRIBUTION;
+                objRequestData.OperationName = FUNCTION_TYPE.GET_STATUS_LIST;
+                GetData objArguments = new GetData();
+                objArguments.Query = new string[] { lDeviceType.ToString() };
+                Data objData = new Data();
+                objData.Item = objArguments;
+                string strData = null;
+                if (!SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strData))
+                {
+                    Log("GetStatusList", SYBENEX_LOG_TYPE.ERROR, "Serialization failed");
+                    return TRESULT.SERIALIZE_FAILED;
+                }
+                objRequestData.Data = strData;
+
+                TRESULT trResult = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (trResult != TRESULT.TSR_SUCCESS)
+                {
+                    Log("GetStatusList", SYBENEX_LOG_TYPE.ERROR, "GetStatusList execution failed");
+                    return trResult;
+                }
+                return TRESULT.TSR_SUCCESS;
+            }
+            catch (Exception ex)
+            {
+                Log("GetStatusList", SYBENEX_LOG_TYPE.FATAL, "GetStatusList function execution failed :: " + ex.Message);
+                return TRESULT.TSR_FAILURE;
+            }
         }
 
         public TRESULT GetEventList(long lDeviceType, out long lRequestID)
         {
             lRequestID = 0;
-            return TRESULT.TSR_SUCCESS;
+            try
+            {
+                RequestData objRequestData = new RequestData();
+                objRequestData.ClientID = ClientID;
+                objRequestData.ServiceID = SESSION_TYPE.DISTRIBUTION;
+                objRequestData.OperationName = FUNCTION_TYPE.GET_EVENT_LIST;
+                GetData objArguments = new GetData();
+                objArguments.Query = new string[] { lDeviceType.ToString() };
+                Data objData = new Data();
+                objData.Item = objArguments;
+                string strData = null;
+                if (!SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strData))
+                {
+                    Log("GetEventList", SYBENEX_LOG_TYPE.ERROR, "Serialization failed");
+                    return TRESULT.SERIALIZE_FAILED;
+                }
+                objRequestData.Data = strData;
+
+                TRESULT trResult = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (trResult != TRESULT.TSR_SUCCESS)
+                {
+                    Log("GetEventList", SYBENEX_LOG_TYPE.ERROR, "GetEventList execution failed");
+                    return trResult;
+                }
+                return TRESULT.TSR_SUCCESS;
+            }
+            catch (Exception ex)
+            {
+                Log("GetEventList", SYBENEX_LOG_TYPE.FATAL, "GetEventList function execution failed :: " + ex.Message);
+                return TRESULT.TSR_FAILURE;
+            }
         }
 
         public TRESULT GetDeviceProcedureList(long lDeviceType, out long lRequestID)
         {
             lRequestID = 0;
-            return TRESULT.TSR_SUCCESS;
+            try
+            {
+                RequestData objRequestData = new RequestData();
+                objRequestData.ClientID = ClientID;
+                objRequestData.ServiceID = SESSION_TYPE.DISTRIBUTION;
+                objRequestData.OperationName = FUNCTION_TYPE.GET_DEVICE_PROCEDURE_LIST;
+                GetData objArguments = new GetData();
+                objArguments.Query = new string[] { lDeviceType.ToString() };
+                Data objData = new Data();
+                objData.Item = objArguments;
+                string strData = null;
+                if (!SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strData))
+                {
+                    Log("GetDeviceProcedureList", SYBENEX_LOG_TYPE.ERROR, "Serialization failed");
+                    return TRESULT.SERIALIZE_FAILED;
+                }
+                objRequestData.Data = strData;
+
+                TRESULT trResult = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (trResult != TRESULT.TSR_SUCCESS)
+                {
+                    Log("GetDeviceProcedureList", SYBENEX_LOG_TYPE.ERROR, "GetDeviceProcedureList execution failed");
+                    return trResult;
+                }
+                return TRESULT.TSR_SUCCESS;
+            }
+            catch (Exception ex)
+            {
+                Log("GetDeviceProcedureList", SYBENEX_LOG_TYPE.FATAL, "GetDeviceProcedureList function execution failed :: " + ex.Message);
+                return TRESULT.TSR_FAILURE;
+            }
         }
 
         public TRESULT ColdBoot(out long lRequestID)
         {
             lRequestID = 0;
-            return TRESULT.TSR_SUCCESS;
+            try
+            {
+                RequestData objRequestData = new RequestData();
+                objRequestData.ClientID = ClientID;
+                objRequestData.ServiceID = SESSION_TYPE.DISTRIBUTION;
+                objRequestData.OperationName = FUNCTION_TYPE.SYSTEM_COLD_BOOT;
+
+                TRESULT trResult = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (trResult != TRESULT.TSR_SUCCESS)
+                {
+                    Log("ColdBoot", SYBENEX_LOG_TYPE.ERROR, "ColdBoot execution failed");
+                    return trResult;
+                }
+                return TRESULT.TSR_SUCCESS;
+            }
+            catch (Exception ex)
+            {
+                Log("ColdBoot", SYBENEX_LOG_TYPE.FATAL, "ColdBoot function execution failed :: " + ex.Message);
+                return TRESULT.TSR_FAILURE;
+            }
         }
 
         public TRESULT WarmBoot(out long lRequestID)
         {
             lRequestID = 0;
-            return TRESULT.TSR_SUCCESS;
+            try
+            {
+                RequestData objRequestData = new RequestData();
+                objRequestData.ClientID = ClientID;
+                objRequestData.ServiceID = SESSION_TYPE.DISTRIBUTION;
+                objRequestData.OperationName = FUNCTION_TYPE.SYSTEM_WARM_BOOT;
 
+                TRESULT trResult = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (trResult != TRESULT.TSR_SUCCESS)
+                {
+                    Log("WarmBoot", SYBENEX_LOG_TYPE.ERROR, "WarmBoot execution failed");
+                    return trResult;
+                }
+                return TRESULT.TSR_SUCCESS;
+            }
+            catch (Exception ex)
+            {
+                Log("WarmBoot", SYBENEX_LOG_TYPE.FATAL, "WarmBoot function execution failed :: " + ex.Message);
+                return TRESULT.TSR_FAILURE;
+            }
         }
         #endregion Request
 
