@@ -51,6 +51,7 @@ namespace Sybenex.Common.Types
         public long EventID;
         public int EventType;
         public int DeviceID;
+        public int Severity;
         public string Description;
         public DateTime Time;
         public bool Acknowledged;

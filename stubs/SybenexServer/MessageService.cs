@@ -129,17 +129,9 @@ namespace Sybenex.Stubs.Server
             return null;
         }
 
-        /// <summary>
-        /// A record matches a filter or query when each of its elements has the record's value;
-        /// no filter matches every record.
-        /// </summary>
         private static bool Matches(XElement record, string strFilter)
         {
-            if (string.IsNullOrEmpty(strFilter))
-            {
-                return true;
-            }
-            return XElement.Parse(strFilter).Elements().All(c => ServerData.Value(record, c.Name.LocalName) == c.Value);
+            return ServerData.Matches(record, strFilter);
         }
 
         private static ResponseData Push(ServerClient target, ServerClient source, SESSION_TYPE service, FUNCTION_TYPE operation, string strData)

@@ -29,9 +29,19 @@ namespace Sybenex.Stubs.Server
                 }
             }
 
+            // The licence engine keeps its files under SystemRoot.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SystemRoot")))
+            {
+                string strSystemRoot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "systemroot");
+                Directory.CreateDirectory(Path.Combine(strSystemRoot, "System32"));
+                Environment.SetEnvironmentVariable("SystemRoot", strSystemRoot);
+            }
+
             ServerService service = new ServerService(new ServerData(strData));
             new StatusService(service);
             new MessageService(service);
+            new EventService(service);
+            new LicenseService(service);
             ServiceHost host = new ServiceHost(service);
             host.AddServiceEndpoint(typeof(IServerService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iPort + "/SybenexServices");
             host.Open();

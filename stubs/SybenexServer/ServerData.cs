@@ -42,6 +42,51 @@ namespace Sybenex.Stubs.Server
         }
 
         /// <summary>
+        /// The item of a payload wrapped in a Data element, or the payload itself.
+        /// </summary>
+        public static XElement Item(string strXML)
+        {
+            XElement payload = XElement.Parse(strXML);
+            return payload.Name.LocalName == "Data" && payload.HasElements ? payload.Elements().First() : payload;
+        }
+
+        /// <summary>
+        /// True when each element of the filter has the record's value; an empty filter takes
+        /// every record.
+        /// </summary>
+        public static bool Matches(XElement record, string strFilter)
+        {
+            return string.IsNullOrEmpty(strFilter) || Item(strFilter).Elements().All(c => Value(record, c.Name.LocalName) == c.Value);
+        }
+
+        /// <summary>
+        /// Runs "select fields from table where condition" over a table: the condition in the
+        /// DataTable expression language, which reads SQL's comparisons, AND, OR, IN and LIKE.
+        /// </summary>
+        public static DataSet Query(DataTable table, string strSql)
+        {
+            System.Text.RegularExpressions.Match sql = System.Text.RegularExpressions.Regex.Match(strSql,
+                @"^\s*select\s+(?<fields>.+?)\s+from\s+(?<table>\w+)(\s+where(?<where>.*))?$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+            if (!sql.Success || !string.Equals(sql.Groups["table"].Value, table.TableName, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new ArgumentException("Unsupported query: " + strSql);
+            }
+            DataTable result = table.Clone();
+            foreach (DataRow row in table.Select(sql.Groups["where"].Value.Trim()))
+            {
+                result.ImportRow(row);
+            }
+            string strFields = sql.Groups["fields"].Value.Trim();
+            if (strFields != "*")
+            {
+                result = result.DefaultView.ToTable(table.TableName, false, strFields.Split(',').Select(f => f.Trim()).ToArray());
+            }
+            DataSet dataSet = new DataSet();
+            dataSet.Tables.Add(result);
+            return dataSet;
+        }
+
+        /// <summary>
         /// The arguments a request carries as Data/GetData/Query strings.
         /// </summary>
         public static string[] Arguments(RequestData request)

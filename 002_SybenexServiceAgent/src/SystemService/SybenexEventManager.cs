@@ -287,7 +287,7 @@ namespace Sybenex.ServiceAgent.SystemService
                 objRequestData.OperationName = FUNCTION_TYPE.ResetFilter;
                 objRequestData.Data = null;
 
-                TRESULT enResult = m_objManageServer.FilterCommand(objRequestData, out lRequestID);
+                TRESULT enResult = m_objManageServer.ResetFilterCommand(objRequestData, out lRequestID);
 
                 if (enResult != TRESULT.S_OK)
                 {
