@@ -51,6 +51,11 @@ namespace Sybenex.Tests
             drain.Start();
         }
 
+        public int ProcessId
+        {
+            get { return m_process.Id; }
+        }
+
         public void Stop()
         {
             if (m_process != null && !m_process.HasExited)

@@ -84,7 +84,18 @@ namespace Sybenex.Runtime.Types
         GET_EVENT_LIST,
         GET_DEVICE_PROCEDURE_LIST,
         SYSTEM_COLD_BOOT,
-        SYSTEM_WARM_BOOT
+        SYSTEM_WARM_BOOT,
+        CONFIG_ADD,
+        CONFIG_UPDATE,
+        CONFIG_DELETE,
+        CONFIG_QUERY,
+        CONFIG_LOCK,
+        CONFIG_UNLOCK,
+        CONFIG_GET_LOCK_STATUS,
+        CONFIG_START,
+        CONFIG_STOP,
+        CONFIG_REGISTER,
+        CONFIG_UNREGISTER
     }
 
     /// <summary>

@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.Threading;
 using Sybenex.AppSettings;
 using Sybenex.FoundationServiceAgent.SybenexServices;
@@ -42,7 +43,9 @@ namespace Sybenex.Stubs.Server
             new MessageService(service);
             new EventService(service);
             new LicenseService(service);
+            new ConfigService(service);
             ServiceHost host = new ServiceHost(service);
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 1000, MaxConcurrentSessions = 1000, MaxConcurrentInstances = 1000 });
             host.AddServiceEndpoint(typeof(IServerService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iPort + "/SybenexServices");
             host.Open();
             Console.WriteLine("SybenexServer listening on 127.0.0.1:" + iPort);

@@ -282,33 +282,176 @@ namespace Sybenex.ServiceAgent.SystemService
             string strXML, // in specifies the XML of configuration to be added
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("Add", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString(), strXML };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_ADD
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("Add", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("Add", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Add execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Add", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "Add function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT Update(long lType, // in specifies the configuration type to be fetched
             string strXML, // in specifies the XML of configuration to be updated
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
-            
+            Log("Update", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString(), strXML };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_UPDATE
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("Update", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("Update", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Update execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Update", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "Update function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT Delete(long lType, // in specifies the configuration type to be fetched
             string strXML, // in specifies the XML of configuration to be deleted
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("Delete", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString(), strXML };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_DELETE
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("Delete", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("Delete", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Delete execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Delete", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "Delete function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT Query(long lType, // in specifies the configuration type to be fetched
-            string strXML, // in specifies the query details to be executed against configuration 
+            string strXML, // in specifies the query details to be executed against configuration
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("Query", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString(), strXML };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_QUERY
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("Query", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("Query", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Query execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Query", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "Query function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
         
         /// <summary>
@@ -835,51 +978,303 @@ namespace Sybenex.ServiceAgent.SystemService
         public TRESULT Lock(long lType, // in specifies the lock type to be fetched
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("Lock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString() };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_LOCK
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("Lock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("Lock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Lock execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Lock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "Lock function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT Unlock(long lType, // in specifies the unlock type to be fetched
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("Unlock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString() };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_UNLOCK
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("Unlock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("Unlock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Unlock execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Unlock", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "Unlock function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT GetLockStatus(long lType, // in specifies the configuration status type to be fetched
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("GetLockStatus", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString() };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_GET_LOCK_STATUS
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("GetLockStatus", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("GetLockStatus", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "GetLockStatus execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("GetLockStatus", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "GetLockStatus function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT StartConfig(
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("StartConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] {  };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_START
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("StartConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("StartConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "StartConfig execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("StartConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "StartConfig function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT StopConfig(
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("StopConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] {  };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_STOP
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("StopConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("StopConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "StopConfig execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("StopConfig", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "StopConfig function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
 
         public TRESULT Register(long lType, // in specifies the configuration status type to be fetched
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("Register", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString() };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_REGISTER
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("Register", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("Register", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Register execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Register", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "Register function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         public TRESULT UnRegister(long lType, // in specifies the configuration status type to be fetched
             out long lRequestID) // out Specifies the request ID which will be as a call back identifier
         {
+            Log("UnRegister", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "ENTER");
             lRequestID = 0;
-            return TRESULT.SRESULT_SUCCESS;
+            Data objData = new Data();
+            GetData objGetData = new GetData();
+            objGetData.Query = new string[] { lType.ToString() };
+            try
+            {
+                objData.Item = objGetData;
+                //filling in request data
+                RequestData objRequestData = new RequestData
+                {
+                    ClientID = this.ClientID,
+                    ServiceID = SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION,
+                    OperationName = FUNCTION_TYPE.CONFIG_UNREGISTER
+                };
+
+                string strObjData = null;
+                bool boolSerializeResult = Sybenex.Utilities.SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strObjData);
+                if (false == boolSerializeResult || strObjData == null)
+                {
+                    Log("UnRegister", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Serialization failed");
+                    return TRESULT.SRESULT_INVALID_XML;
+                }
+                objRequestData.Data = strObjData;
+                //process data
+                TRESULT eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRequestID);
+                if (TRESULT.SRESULT_SUCCESS != eTRESULT)
+                {
+                    Log("UnRegister", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "UnRegister execution failed");
+                    return eTRESULT;
+                }
+                return TRESULT.SRESULT_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("UnRegister", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_EXCEPTION, "UnRegister function execution failed :: " + e.Message);
+                return TRESULT.SRESULT_FAIL;
+            }
         }
 
         /// <summary>
