@@ -18,6 +18,7 @@ namespace Sybenex.Tests
     {
         private Process m_process;
         public readonly int Port = FreePort();
+        public readonly int ControllerPort = FreePort();
 
         public ServerProcess()
         {
@@ -36,7 +37,7 @@ namespace Sybenex.Tests
 
         public void Start()
         {
-            ProcessStartInfo info = new ProcessStartInfo("mono", "SybenexServer.exe --port " + Port);
+            ProcessStartInfo info = new ProcessStartInfo("mono", "SybenexServer.exe --port " + Port + " --controller-port " + ControllerPort);
             info.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
@@ -88,7 +89,7 @@ namespace Sybenex.Tests
             runtimeData = new RuntimeDataCollection();
             SybenexSession session = new SybenexSession();
             Assert.Equal(TRESULT.TR_OK, session.Initialize(ref runtimeData));
-            Assert.Equal(TRESULT.TR_OK, session.Connect(ConnectXml("operator", "operator", 0)));
+            Assert.Equal(TRESULT.TR_OK, session.Connect(ConnectXml("operator", "operator", ControllerPort)));
             return session;
         }
 

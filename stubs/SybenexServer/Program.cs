@@ -14,11 +14,12 @@ namespace Sybenex.Stubs.Server
     public static class Program
     {
         /// <summary>
-        /// SybenexServer --port N [--data ServerData.xml]
+        /// SybenexServer --port N [--controller-port N] [--data ServerData.xml]
         /// </summary>
         public static int Main(string[] args)
         {
             int iPort = 8090;
+            int iControllerPort = 0;
             string strData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerData.xml");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
@@ -26,6 +27,7 @@ namespace Sybenex.Stubs.Server
                 {
                     case "--port": iPort = int.Parse(args[i + 1]); break;
                     case "--data": strData = args[i + 1]; break;
+                    case "--controller-port": iControllerPort = int.Parse(args[i + 1]); break;
                     default: Console.Error.WriteLine("Unknown option " + args[i]); return 2;
                 }
             }
@@ -44,6 +46,10 @@ namespace Sybenex.Stubs.Server
             new EventService(service);
             new LicenseService(service);
             new ConfigService(service);
+            if (iControllerPort != 0)
+            {
+                new ControllerService(service.Data, iControllerPort);
+            }
             ServiceHost host = new ServiceHost(service);
             host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 1000, MaxConcurrentSessions = 1000, MaxConcurrentInstances = 1000 });
             host.AddServiceEndpoint(typeof(IServerService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iPort + "/SybenexServices");

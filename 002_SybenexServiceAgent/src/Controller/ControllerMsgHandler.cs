@@ -519,6 +519,12 @@ namespace Sybenex.ServiceAgent.Controller
                         strTemp = null;
                     }
 
+                    if (!string.IsNullOrEmpty(objMessage[i].strCommand))
+                    {
+                        // Raw command text goes as a line of its own: its length, low byte first,
+                        // then the text.
+                        strPacket += (char)(objMessage[i].strCommand.Length & 0xFF) + ((char)(objMessage[i].strCommand.Length >> 8)).ToString() + objMessage[i].strCommand;
+                    }
                     if (objMessage[i].lSpeed != -1)
                     {
                         if (bVariable)

@@ -398,7 +398,7 @@ namespace Sybenex.ServiceAgent.Controller
                    ctrlSource == SYBENEX_CONTROL.RECORDER     ||
                    ctrlSource == SYBENEX_CONTROL.SALVO        ||
                    ctrlSource == SYBENEX_CONTROL.SEQUENCE     ||
-                   ctrlDestination == SYBENEX_CONTROL.MONITOR))
+                   ctrlSource == SYBENEX_CONTROL.MONITOR))
                {
                    //appropriate. Do nothing
                }
@@ -453,9 +453,31 @@ namespace Sybenex.ServiceAgent.Controller
         /// </summary>
         public TRESULT Select(SYBENEX_CONTROL ctrlDevice, long lDeviceNum)
         {
-            // Nothing is sent to the controller, and success is always returned whatever the
-            // arguments.
-            return TRESULT.SYBENEX_SUCCESS;
+            try
+            {
+                // The device's key line goes out as the first half of Switch does.
+                structMessage[] structMessageList = new structMessage[1];
+                structMessageList[0].Initialize();
+                structMessageList[0].lCommand = (int)(ctrlDevice);
+                structMessageList[0].lSourceNum = lDeviceNum;
+
+                TRESULT tRetVal = objController.ExecuteCommand(structMessageList);
+
+                if (tRetVal != TRESULT.SYBENEX_SUCCESS)
+                {
+                    Log("Select", SYBENEX_LOG_TYPE.SYBENEXLOG_DEBUG, "Select execution operation failed");
+
+                    return tRetVal;
+                }
+
+                return TRESULT.SYBENEX_SUCCESS;
+            }
+            catch (System.Exception e)
+            {
+                Log("Select", SYBENEX_LOG_TYPE.SYBENEXLOG_ERROR, "Select operation failed" + e.Message);
+
+                return TRESULT.SYBENEX_ERROR_OPERATIONFAILED;
+            }
         }
 
         /// <summary>

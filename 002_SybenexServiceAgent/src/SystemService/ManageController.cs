@@ -331,7 +331,7 @@ namespace Sybenex.ServiceAgent.SystemService
                     byte[] strPacket = null;
                     int iSize = Marshal.SizeOf(objFirstPacket) - 1;//Leave type for separate copy
                     strPacket = null;
-                    byte[] strPacketBytes = new byte[iSize];
+                    byte[] strPacketBytes = new byte[Marshal.SizeOf(objFirstPacket)];
                     //Convert structure to byte array
                     GCHandle gch = GCHandle.Alloc(strPacketBytes, GCHandleType.Pinned);
                     IntPtr pBuff = gch.AddrOfPinnedObject();
@@ -374,6 +374,7 @@ namespace Sybenex.ServiceAgent.SystemService
                         Log("ControllerConnect", SYBENEX_LOG_TYPE.ERROR, "Connection request failed");
                         return (eTRetVal);
                     }
+                    eReadState = READ_STATE.READ_STATE_CONN_WAIT;
                     m_objTcpIPClientTx.WriteData(arrPacket, true);
                     if (m_objTcpIPClientTx.lastErrorNumber != CHANNEL_ERROR.CHANNEL_ERROR_NONE)
                     {
@@ -383,7 +384,6 @@ namespace Sybenex.ServiceAgent.SystemService
                         Log("ControllerConnect", SYBENEX_LOG_TYPE.ERROR, "Connection request failed");
                         return (eTRetVal);
                     }
-                    eReadState = READ_STATE.READ_STATE_CONN_WAIT;
                     //Wait for Connection Read to set or Timeout expires
                     if (!m_ConnectEventRaise.WaitOne(m_iConnectionTimeoutInterval, false))
                     {
