@@ -19,6 +19,7 @@ namespace Sybenex.Tests
         private Process m_process;
         public readonly int Port = FreePort();
         public readonly int ControllerPort = FreePort();
+        public readonly int StoragePort = FreePort();
 
         public ServerProcess()
         {
@@ -37,7 +38,7 @@ namespace Sybenex.Tests
 
         public void Start()
         {
-            ProcessStartInfo info = new ProcessStartInfo("mono", "SybenexServer.exe --port " + Port + " --controller-port " + ControllerPort);
+            ProcessStartInfo info = new ProcessStartInfo("mono", "SybenexServer.exe --port " + Port + " --controller-port " + ControllerPort + " --storage-port " + StoragePort);
             info.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;

@@ -85,6 +85,7 @@ namespace Sybenex.FoundationServiceAgent
             DuplexChannelFactory<IStorageService> factory = new DuplexChannelFactory<IStorageService>(new InstanceContext(this),
                 GlobalSettings.WCFSettings.GetNetTcpBinding, new EndpointAddress("net.tcp://" + serverAddress + ":" + serverPort + "/SybenexStorageService"));
             m_objChannel = factory.CreateChannel();
+            ((ICommunicationObject)m_objChannel).Open();
         }
 
         #region IStorageServiceCallback

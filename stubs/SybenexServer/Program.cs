@@ -7,6 +7,7 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
 using Sybenex.AppSettings;
+using Sybenex.FoundationServiceAgent;
 using Sybenex.FoundationServiceAgent.SybenexServices;
 
 namespace Sybenex.Stubs.Server
@@ -14,12 +15,13 @@ namespace Sybenex.Stubs.Server
     public static class Program
     {
         /// <summary>
-        /// SybenexServer --port N [--controller-port N] [--data ServerData.xml]
+        /// SybenexServer --port N [--controller-port N] [--storage-port N] [--data ServerData.xml]
         /// </summary>
         public static int Main(string[] args)
         {
             int iPort = 8090;
             int iControllerPort = 0;
+            int iStoragePort = 0;
             string strData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerData.xml");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
@@ -28,6 +30,7 @@ namespace Sybenex.Stubs.Server
                     case "--port": iPort = int.Parse(args[i + 1]); break;
                     case "--data": strData = args[i + 1]; break;
                     case "--controller-port": iControllerPort = int.Parse(args[i + 1]); break;
+                    case "--storage-port": iStoragePort = int.Parse(args[i + 1]); break;
                     default: Console.Error.WriteLine("Unknown option " + args[i]); return 2;
                 }
             }
@@ -54,6 +57,13 @@ namespace Sybenex.Stubs.Server
             host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 1000, MaxConcurrentSessions = 1000, MaxConcurrentInstances = 1000 });
             host.AddServiceEndpoint(typeof(IServerService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iPort + "/SybenexServices");
             host.Open();
+            if (iStoragePort != 0)
+            {
+                ServiceHost storage = new ServiceHost(new StorageService());
+                storage.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 1000, MaxConcurrentSessions = 1000, MaxConcurrentInstances = 1000 });
+                storage.AddServiceEndpoint(typeof(IStorageService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iStoragePort + "/SybenexStorageService");
+                storage.Open();
+            }
             Console.WriteLine("SybenexServer listening on 127.0.0.1:" + iPort);
             Thread.Sleep(Timeout.Infinite);
             return 0;

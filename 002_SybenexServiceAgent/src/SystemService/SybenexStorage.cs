@@ -533,10 +533,8 @@ namespace Sybenex.ServiceAgent.SystemService
             try
             {
                 // The cast to ClipDetails[] throws InvalidCastException unless the array's runtime
-                // type is ClipDetails[]. That exception is caught and logged. The proxy's return
-                // value is ignored, so this overload always returns TRESULT_ERROR_STORAGE_FAIL,
-                // even when the add succeeds.
-                objProxy.AddClipDetailArray(ref ClipID, (ClipDetails[])clipObject);
+                // type is ClipDetails[]. That exception is caught and logged.
+                status = objProxy.AddClipDetailArray(ref ClipID, (ClipDetails[])clipObject);
 
             }
             catch (Exception ex)
