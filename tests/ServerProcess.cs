@@ -20,6 +20,7 @@ namespace Sybenex.Tests
         public readonly int Port = FreePort();
         public readonly int ControllerPort = FreePort();
         public readonly int StoragePort = FreePort();
+        public readonly int RenderingPort = FreePort();
 
         public ServerProcess()
         {
@@ -38,7 +39,7 @@ namespace Sybenex.Tests
 
         public void Start()
         {
-            ProcessStartInfo info = new ProcessStartInfo("mono", "SybenexServer.exe --port " + Port + " --controller-port " + ControllerPort + " --storage-port " + StoragePort);
+            ProcessStartInfo info = new ProcessStartInfo("mono", "SybenexServer.exe --port " + Port + " --controller-port " + ControllerPort + " --storage-port " + StoragePort + " --rendering-port " + RenderingPort);
             info.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;

@@ -352,10 +352,6 @@ namespace Sybenex.ServiceAgent
             }
         }
 
-        /// <summary>
-        /// Image-editor, client and clip-manager messages are queued, but ProcessMessages has no
-        /// case for their types, so they reach the default branch and no subscriber is invoked.
-        /// </summary>
         public void ImageEditorHandler(string EventMsg)
         {
             if (m_OnImageEditorEvent != null)
@@ -420,6 +416,18 @@ namespace Sybenex.ServiceAgent
                     case enumEventType.DEVICE_EVENT:
                         if (m_OnStreamDeviceEvent != null)
                             m_OnStreamDeviceEvent(enventMessage.Message);
+                        break;
+                    case enumEventType.CLIENT_EVENT:
+                        if (m_OnClientEvent != null)
+                            m_OnClientEvent(enventMessage.Message);
+                        break;
+                    case enumEventType.CLIP_MANAGER_EVENT:
+                        if (m_OnClipManagerEvent != null)
+                            m_OnClipManagerEvent(enventMessage.Message);
+                        break;
+                    case enumEventType.IMAGE_EDITOR_EVENT:
+                        if (m_OnImageEditorEvent != null)
+                            m_OnImageEditorEvent(enventMessage.Message);
                         break;
                     default:
                         break;

@@ -2,7 +2,11 @@
 // It hosts the session service net.tcp://127.0.0.1:<port>/SybenexServices on this machine only,
 // keeps its users in ServerData.xml and answers from its own state.
 using System;
+using System.Collections;
 using System.IO;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
@@ -15,13 +19,14 @@ namespace Sybenex.Stubs.Server
     public static class Program
     {
         /// <summary>
-        /// SybenexServer --port N [--controller-port N] [--storage-port N] [--data ServerData.xml]
+        /// SybenexServer --port N [--controller-port N] [--storage-port N] [--rendering-port N] [--data ServerData.xml]
         /// </summary>
         public static int Main(string[] args)
         {
             int iPort = 8090;
             int iControllerPort = 0;
             int iStoragePort = 0;
+            int iRenderingPort = 0;
             string strData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerData.xml");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
@@ -31,6 +36,7 @@ namespace Sybenex.Stubs.Server
                     case "--data": strData = args[i + 1]; break;
                     case "--controller-port": iControllerPort = int.Parse(args[i + 1]); break;
                     case "--storage-port": iStoragePort = int.Parse(args[i + 1]); break;
+                    case "--rendering-port": iRenderingPort = int.Parse(args[i + 1]); break;
                     default: Console.Error.WriteLine("Unknown option " + args[i]); return 2;
                 }
             }
@@ -63,6 +69,18 @@ namespace Sybenex.Stubs.Server
                 storage.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 1000, MaxConcurrentSessions = 1000, MaxConcurrentInstances = 1000 });
                 storage.AddServiceEndpoint(typeof(IStorageService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iStoragePort + "/SybenexStorageService");
                 storage.Open();
+            }
+            if (iRenderingPort != 0)
+            {
+                BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
+                provider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                Hashtable properties = new Hashtable();
+                properties["name"] = "RenderingServer";
+                properties["port"] = iRenderingPort;
+                properties["bindTo"] = "127.0.0.1";
+                properties["machineName"] = "127.0.0.1";
+                ChannelServices.RegisterChannel(new TcpChannel(properties, null, provider), false);
+                RemotingServices.Marshal(new RenderingService(service.Data.ServerVersion), "RenderingServer");
             }
             Console.WriteLine("SybenexServer listening on 127.0.0.1:" + iPort);
             Thread.Sleep(Timeout.Infinite);
