@@ -110,4 +110,33 @@ namespace Sybenex.Tests
             session.Disconnect();
         }
     }
+
+    /// <summary>
+    /// A controller that drops the link, on a server process of its own.
+    /// </summary>
+    public class ControlLinkTests : IClassFixture<ServerProcess>
+    {
+        private readonly ServerProcess m_server;
+
+        public ControlLinkTests(ServerProcess server)
+        {
+            m_server = server;
+        }
+
+        [Fact]
+        public void DroppedLinkIsReportedAndRetried()
+        {
+            IEnumRuntimeData runtimeData;
+            SybenexSession session = m_server.LogOn(out runtimeData);
+            SybenexControl control = ServerProcess.Service<SybenexControl>(session, SESSION_TYPE.CONTROL);
+            BlockingCollection<SYBENEX_SERVER_STATUS> statuses = new BlockingCollection<SYBENEX_SERVER_STATUS>();
+            control.SubscribeForControllerStatusCallback(statuses.Add);
+            control.SingOn(1, 7, "1234", "tests", "0");
+            ServiceTests.Take(statuses, s => s == SYBENEX_SERVER_STATUS.SYBENEX_SERVER_STATUS_CONNECTED);
+
+            m_server.Stop();
+            Assert.Equal(SYBENEX_SERVER_STATUS.SYBENEX_SERVER_STATUS_NOT_CONNECTED, ServiceTests.Take(statuses, s => true));
+            ServiceTests.Take(statuses, s => s == SYBENEX_SERVER_STATUS.SYBENEX_SERVER_STATUS_INVALID);
+        }
+    }
 }
