@@ -45,6 +45,8 @@ namespace Sybenex.AppSettings
                     binding.MaxBufferSize = int.MaxValue;
                     binding.MaxBufferPoolSize = int.MaxValue;
                     binding.ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max;
+                    binding.OpenTimeout = TimeSpan.FromSeconds(10);
+                    binding.CloseTimeout = TimeSpan.FromSeconds(10);
                     binding.SendTimeout = TimeSpan.FromSeconds(10);
                     binding.ReceiveTimeout = TimeSpan.MaxValue;
                     return binding;
