@@ -42,14 +42,13 @@ namespace Sybenex.Utilities
     /// </summary>
     public class XMLHandler
     {
-        private readonly XML_TYPE m_xmlType;
-        private readonly XML_PARSINGTYPE m_parsingType;
         private XmlSchemaSet m_schemaSet;
 
+        /// <summary>
+        /// Every kind and parsing of XML is validated the same way; the schema comes with LoadSchema.
+        /// </summary>
         public XMLHandler(XML_TYPE xmlType, XML_PARSINGTYPE parsingType, string strSchemaPath)
         {
-            m_xmlType = xmlType;
-            m_parsingType = parsingType;
         }
 
         /// <summary>

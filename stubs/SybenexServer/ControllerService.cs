@@ -56,8 +56,6 @@ namespace Sybenex.Stubs.Server
             public byte Error;
             /// <summary>The presets set, as camera * 10000 + preset.</summary>
             public readonly HashSet<int> Presets = new HashSet<int>();
-            public readonly List<string> RawCommands = new List<string>();
-            public readonly List<string> Macros = new List<string>();
         }
 
         private void Serve(TcpClient client)
@@ -124,7 +122,7 @@ namespace Sybenex.Stubs.Server
             }
             if (body[0] == 35)
             {
-                link.Macros.Add(Encoding.ASCII.GetString(body, 3, body.Length - 3).TrimEnd('\r'));
+                Console.WriteLine("Keyboard " + link.KeyboardId + " macro " + Encoding.ASCII.GetString(body, 3, body.Length - 3).TrimEnd('\r'));
                 link.LastKey = 603;
                 link.Changed = true;
                 return;
@@ -132,7 +130,7 @@ namespace Sybenex.Stubs.Server
             string strLine = Encoding.ASCII.GetString(body);
             if (!strLine.StartsWith("*5"))
             {
-                link.RawCommands.Add(strLine);
+                Console.WriteLine("Keyboard " + link.KeyboardId + " raw command " + strLine);
                 return;
             }
             // "*5" keyboard(3) "K0," keycode "," value "\r"

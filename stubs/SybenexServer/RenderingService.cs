@@ -21,7 +21,6 @@ namespace Sybenex.Stubs.Server
     {
         private readonly List<KeyValuePair<string, IRenderingServerEventSink>> m_clients = new List<KeyValuePair<string, IRenderingServerEventSink>>();
         private readonly string m_strVersion;
-        private int m_iLogType;
 
         public RenderingService(string strVersion)
         {
@@ -93,7 +92,6 @@ namespace Sybenex.Stubs.Server
 
         public TRESULT ChangeLogType(int ServerLogType)
         {
-            m_iLogType = ServerLogType;
             return TRESULT.TR_OK;
         }
 
