@@ -105,11 +105,6 @@ namespace Sybenex.Stubs.Server
             return m_root.Elements("User").FirstOrDefault(u => (string)u.Attribute("Name") == strUserName && (string)u.Attribute("Password") == strPassword);
         }
 
-        public XElement FindUser(string strUserName)
-        {
-            return m_root.Elements("User").FirstOrDefault(u => (string)u.Attribute("Name") == strUserName);
-        }
-
         /// <summary>
         /// The user's record as the logon answer carries it.
         /// </summary>
