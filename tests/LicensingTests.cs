@@ -116,7 +116,8 @@ namespace Sybenex.Tests
         {
             AppLicense license = new ServersideLicenseReader().GetLicense();
 
-            Assert.Equal(LicenseState.Valid, license.Status);
+            // The engine refuses: a status the convertor does not list reads as TimeTamped.
+            Assert.Equal(LicenseState.TimeTamped, license.Status);
             Assert.Equal(0, license.Devices.MaxCameras.Value);
             Assert.Empty(license.Devices.Recorders);
         }

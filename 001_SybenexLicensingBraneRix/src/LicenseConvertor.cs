@@ -9,8 +9,8 @@ namespace Sybenex.Licensing.BraneRix
         private static AppLicense mLicense;
 
         /// <summary>
-        /// Fills a new license from an adapter. Status is always set to Valid here; no validity,
-        /// mode or expiry is read from the adapter.
+        /// Fills a new license from an adapter. Status, mode, expiry and validity are read from
+        /// the adapter.
         /// </summary>
         public static AppLicense ToLicense(ILicenseAdapter value)
         {
@@ -24,7 +24,7 @@ namespace Sybenex.Licensing.BraneRix
                 // object before they run. It is cleared on success and on failure so it never
                 // holds a finished license.
                 mLicense = license;
-                mLicense.Status = LicenseState.Valid;
+                SetLicenseValidity(value.IsAuthorized(), value.LicenseInfo.LicenseMethod, value.LicenseInfo.LicenseType, value.LicenseInfo.LicenseMaxLimit);
 
                 SetLicenseFeatures(value.GetLicenseFeatures());
                 SetLicenseDeviceList(value.LicenseInfo.SupportedDevices);
