@@ -49,8 +49,13 @@ namespace Sybenex.Tests
 
             Assert.Equal(TRESULT.S_OK, events.ActionOnEvent("<EventAction><EventID>" + eventId + "</EventID><Action>Acknowledge</Action></EventAction>", out requestId));
             Assert.True(ServiceTests.Take(answers, a => a.RequestId == requestId).EventResponseData[0].Acknowledged);
+            // An alarm without its optional description is answered and listed like any other.
+            Assert.Equal(TRESULT.S_OK, events.RaiseExternalEvent("<EventData><EventType>50</EventType><DeviceID>3</DeviceID><Severity>5</Severity></EventData>", out requestId));
+            Assert.Equal(TRESULT.S_OK, ServiceTests.Take(answers, a => a.RequestId == requestId).Result);
             Assert.Equal(TRESULT.S_OK, events.GetLiveAlarms(out requestId));
-            Assert.DoesNotContain(ServiceTests.Take(answers, a => a.RequestId == requestId).EventResponseData, e => e.Description == description);
+            SybenexEventData alarms = ServiceTests.Take(answers, a => a.RequestId == requestId);
+            Assert.DoesNotContain(alarms.EventResponseData, e => e.Description == description);
+            Assert.Contains(alarms.EventResponseData, e => e.EventType == 50 && e.Description == null);
             session.Disconnect();
         }
 
@@ -100,7 +105,7 @@ namespace Sybenex.Tests
                 ServiceTests.Take(answers, a => a.RequestId == requestId);
             }
 
-            Assert.Equal(TRESULT.S_OK, events.GetEventHistory("<EventHistoryQuery><outputFields><EventID /><Description /></outputFields><EventType operator=\"=\">21</EventType><and /><DeviceID operator=\"=\">1</DeviceID></EventHistoryQuery>", out requestId));
+            Assert.Equal(TRESULT.S_OK, events.GetEventHistory("<?xml version=\"1.0\"?><EventHistoryQuery><outputFields><EventID /><Description /></outputFields><EventType operator=\"=\">21</EventType><and /><DeviceID operator=\"=\">1</DeviceID></EventHistoryQuery>", out requestId));
             SybenexEventData history = ServiceTests.Take(answers, a => a.RequestId == requestId);
             Assert.Equal(TRESULT.S_OK, history.Result);
             Assert.Equal(2, history.DataSet.Tables[0].Rows.Count);

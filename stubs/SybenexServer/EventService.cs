@@ -124,7 +124,7 @@ namespace Sybenex.Stubs.Server
             data.EventType = (int)row["EventType"];
             data.DeviceID = (int)row["DeviceID"];
             data.Severity = (int)row["Severity"];
-            data.Description = (string)row["Description"];
+            data.Description = row["Description"] as string;
             data.Time = (DateTime)row["Time"];
             data.Acknowledged = (bool)row["Acknowledged"];
             return data;

@@ -569,7 +569,7 @@ namespace Sybenex.ServiceAgent.SystemService
                 strQuery = "select ";
 
                 //Forming the query.
-                foreach (XmlNode objXmlOutputNode in objXmlEventHistoryData.FirstChild.ChildNodes)
+                foreach (XmlNode objXmlOutputNode in objXmlEventHistoryData.DocumentElement.ChildNodes)
                 {
                     String sd = objXmlOutputNode.Name;
 
