@@ -99,11 +99,24 @@ namespace Sybenex.Tests
             Assert.Equal(TRESULT.SRESULT_SUCCESS, configure.Add(4, "<Row><ID>9</ID><Name>again</Name></Row>", out requestId));
             Assert.Equal(TRESULT.SYBENEX_ERROR_INVALIDARGS, ServiceTests.Take(answers, a => a.RequestId == requestId).Result);
 
+            SybenexSession otherSession;
+            SybenexConfigure other = Configure(out otherSession);
+            BlockingCollection<SybenexConfigData> otherAnswers = new BlockingCollection<SybenexConfigData>();
+            other.SubscribeCallback((sender, data) => otherAnswers.Add(data));
             Assert.Equal(TRESULT.SRESULT_SUCCESS, configure.Lock(4, out requestId));
-            ServiceTests.Take(answers, a => a.RequestId == requestId);
-            Assert.Equal(TRESULT.SRESULT_SUCCESS, configure.GetLockStatus(4, out requestId));
             Assert.Equal(TRESULT.SRESULT_SUCCESS, ServiceTests.Take(answers, a => a.RequestId == requestId).Result);
+            Assert.Equal(TRESULT.SRESULT_SUCCESS, other.Lock(4, out requestId));
+            SybenexConfigData refused = ServiceTests.Take(otherAnswers, a => a.RequestId == requestId);
+            Assert.Equal(TRESULT.SYBENEX_ERROR_OPERATIONFAILED, refused.Result);
+            Assert.Equal(session.ClientID, refused.DataSet.Tables[0].Rows[0]["ClientID"]);
+            Assert.Equal(TRESULT.SRESULT_SUCCESS, other.GetLockStatus(4, out requestId));
+            Assert.Equal(session.ClientID, ServiceTests.Take(otherAnswers, a => a.RequestId == requestId).DataSet.Tables[0].Rows[0]["ClientID"]);
+            Assert.Equal(TRESULT.SRESULT_SUCCESS, configure.Unlock(4, out requestId));
+            ServiceTests.Take(answers, a => a.RequestId == requestId);
+            Assert.Equal(TRESULT.SRESULT_SUCCESS, other.GetLockStatus(4, out requestId));
+            Assert.Equal(0, ServiceTests.Take(otherAnswers, a => a.RequestId == requestId).DataSet.Tables[0].Rows.Count);
             session.Disconnect();
+            otherSession.Disconnect();
         }
 
         [Fact]

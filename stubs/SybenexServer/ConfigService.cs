@@ -125,16 +125,27 @@ namespace Sybenex.Stubs.Server
                     case FUNCTION_TYPE.CONFIG_GET_LOCK_STATUS:
                         string strType = ServerData.Arguments(request)[0], strOwner;
                         m_locks.TryGetValue(strType, out strOwner);
+                        TRESULT lockResult = TRESULT.SRESULT_SUCCESS;
                         if (request.OperationName != FUNCTION_TYPE.CONFIG_GET_LOCK_STATUS)
                         {
                             if (strOwner != null && strOwner != client.ClientId)
                             {
-                                return ServerService.Reply(request, TRESULT.SYBENEX_ERROR_OPERATIONFAILED, strOwner);
+                                lockResult = TRESULT.SYBENEX_ERROR_OPERATIONFAILED;
                             }
-                            strOwner = request.OperationName == FUNCTION_TYPE.CONFIG_LOCK ? client.ClientId : null;
-                            m_locks[strType] = strOwner;
+                            else
+                            {
+                                strOwner = request.OperationName == FUNCTION_TYPE.CONFIG_LOCK ? client.ClientId : null;
+                                m_locks[strType] = strOwner;
+                            }
                         }
-                        return ServerService.Reply(request, TRESULT.SRESULT_SUCCESS, strOwner ?? string.Empty);
+                        // The lock as a table: the item type and the client that holds it, no row when free.
+                        DataTable lockTable = new DataTable("ConfigLock");
+                        lockTable.Columns.Add("ItemType", typeof(string));
+                        lockTable.Columns.Add("ClientID", typeof(string));
+                        if (strOwner != null) lockTable.Rows.Add(strType, strOwner);
+                        response = Answer(request, lockTable);
+                        response.Result = lockResult;
+                        return response;
                     case FUNCTION_TYPE.CONFIG_START:
                         return ServerService.Reply(request, m_configSessions.Add(client.ClientId) ? TRESULT.SRESULT_SUCCESS : TRESULT.SYBENEX_ERROR_OPERATIONFAILED, null);
                     case FUNCTION_TYPE.CONFIG_STOP:
