@@ -72,7 +72,15 @@ namespace Sybenex.Tests
         {
             SybenexStorage recorder = new SybenexStorage();
             recorder.Initialize("127.0.0.1", m_server.StoragePort.ToString());
-            recorder.CallBackGetDiskStorage += (query, guid) => System.Threading.ThreadPool.QueueUserWorkItem(state => recorder.ReturnDiskStorage("<Disk><Free>" + query.Length + "</Free></Disk>", guid));
+            BlockingCollection<string> recorderQueries = new BlockingCollection<string>();
+            BlockingCollection<string> askerQueries = new BlockingCollection<string>();
+            recorder.CallBackGetDiskStorage += (query, guid) => { recorderQueries.Add(guid); System.Threading.ThreadPool.QueueUserWorkItem(state => recorder.ReturnDiskStorage("<Disk><Free>" + query.Length + "</Free></Disk>", guid)); };
+            m_storage.CallBackGetDiskStorage += (query, guid) => askerQueries.Add(guid);
+            foreach (string guid in new[] { "asker-1", "asker-2" })
+            {
+                m_storage.GetClipDetailsList(guid);
+                ServiceTests.Take(m_clips, a => a.Item2 == guid);
+            }
             BlockingCollection<string> registered = new BlockingCollection<string>();
             recorder.CallBackClipObjectArray += (ref ISybenexEntity[] clips, string guid) => registered.Add(guid);
             recorder.GetClipDetailsList("recorder");
@@ -82,6 +90,9 @@ namespace Sybenex.Tests
 
             m_storage.GetDiskStorage("<Query/>", "disk");
             Assert.Equal("disk<Disk><Free>8</Free></Disk>", ServiceTests.Take(results, r => true));
+            System.Threading.Thread.Sleep(1000);
+            Assert.Equal(new[] { "disk" }, recorderQueries.ToArray());
+            Assert.Empty(askerQueries);
         }
     }
 }

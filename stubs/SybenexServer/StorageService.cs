@@ -19,12 +19,15 @@ namespace Sybenex.Stubs.Server
         private const int Deleted = 2;
         private readonly List<ClipDetails> m_clips = new List<ClipDetails>();
         private readonly ConcurrentDictionary<string, IStorageServiceCallback> m_clients = new ConcurrentDictionary<string, IStorageServiceCallback>();
+        /// <summary>The connected clients, one per session, whatever ClientGUIDs they use.</summary>
+        private readonly ConcurrentDictionary<string, IStorageServiceCallback> m_sessions = new ConcurrentDictionary<string, IStorageServiceCallback>();
         private uint m_uNextId = 1;
 
         private IStorageServiceCallback Caller(string ClientGUID)
         {
             IStorageServiceCallback callback = OperationContext.Current.GetCallbackChannel<IStorageServiceCallback>();
             m_clients[ClientGUID ?? string.Empty] = callback;
+            m_sessions[OperationContext.Current.SessionId] = callback;
             return callback;
         }
 
@@ -188,14 +191,14 @@ namespace Sybenex.Stubs.Server
         }
 
         /// <summary>
-        /// A disk storage query goes to the recorder side: every other client of the service.
+        /// A disk storage query goes to the recorder side: every other connected client, once.
         /// </summary>
         public void GetDiskStorage(string xmlQuery, string ClientGUID)
         {
-            IStorageServiceCallback caller = Caller(ClientGUID);
-            foreach (IStorageServiceCallback recorder in m_clients.Values.Distinct().Where(c => c != caller))
+            Caller(ClientGUID);
+            foreach (KeyValuePair<string, IStorageServiceCallback> recorder in m_sessions.Where(s => s.Key != OperationContext.Current.SessionId))
             {
-                Try(() => recorder.CallBackGetDiskStorage(xmlQuery, ClientGUID));
+                Try(() => recorder.Value.CallBackGetDiskStorage(xmlQuery, ClientGUID));
             }
         }
 
