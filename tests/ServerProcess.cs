@@ -17,6 +17,7 @@ namespace Sybenex.Tests
     public sealed class ServerProcess : IDisposable
     {
         private Process m_process;
+        private readonly System.Collections.Generic.HashSet<string> m_logons = new System.Collections.Generic.HashSet<string>();
         public readonly int Port = FreePort();
         public readonly int ControllerPort = FreePort();
         public readonly int StoragePort = FreePort();
@@ -49,9 +50,28 @@ namespace Sybenex.Tests
             {
             }
             Assert.NotNull(line);
-            Thread drain = new Thread(() => { while (m_process.StandardOutput.ReadLine() != null) { } });
+            lock (m_logons) m_logons.Clear();
+            StreamReader output = m_process.StandardOutput;
+            Thread drain = new Thread(() => { while ((line = output.ReadLine()) != null) Track(line.Split(' ')); });
             drain.IsBackground = true;
             drain.Start();
+        }
+
+        /// <summary>
+        /// The logons the server holds, as it prints them.
+        /// </summary>
+        public int Logons
+        {
+            get { lock (m_logons) return m_logons.Count; }
+        }
+
+        private void Track(string[] words)
+        {
+            lock (m_logons)
+            {
+                if (words[0] == "Login") m_logons.Add(words[2]);
+                else if (words[0] == "LogOff") m_logons.Remove(words[1]);
+            }
         }
 
         public int ProcessId

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Data;
+using System.Linq;
 using Sybenex.Runtime.Types;
 using Sybenex.ServiceAgent;
 using Sybenex.ServiceAgent.Session;
@@ -80,11 +81,22 @@ namespace Sybenex.Tests
         public void SecondLogOnInOneProcessLogsOffAgain()
         {
             SybenexSession session = NewSession();
+            BlockingCollection<SYBENEX_SERVER_STATUS> statuses = new BlockingCollection<SYBENEX_SERVER_STATUS>();
+            session.SubscribeForServerStatusCallback(statuses.Add);
             for (int i = 0; i < 2; i++)
             {
                 Assert.Equal(TRESULT.TR_OK, session.Connect(m_server.ConnectXml("operator", "operator", 0)));
                 Assert.Equal(TRESULT.TR_OK, session.Disconnect());
             }
+            // Longer than the ping interval: no ping of an ended logon reports or reconnects.
+            System.Threading.Thread.Sleep(2000);
+            Assert.Equal(new[] { SYBENEX_SERVER_STATUS.CONNECTED, SYBENEX_SERVER_STATUS.DISCONNECTED, SYBENEX_SERVER_STATUS.CONNECTED, SYBENEX_SERVER_STATUS.DISCONNECTED }, statuses.ToArray());
+            Assert.Equal(0, m_server.Logons);
+
+            Assert.Equal(TRESULT.TR_E_INVALIDUSER, session.Connect(m_server.ConnectXml("operator", "wrong", 0)));
+            System.Threading.Thread.Sleep(2000);
+            Assert.DoesNotContain(SYBENEX_SERVER_STATUS.CONNECTED, statuses.Skip(4));
+            Assert.Equal(0, m_server.Logons);
         }
 
         [Fact]

@@ -53,14 +53,30 @@ namespace Sybenex.FoundationServiceAgent.SybenexServices
         {
         }
 
+        private bool m_bDropped;
+
         /// <summary>
-        /// A call that fails on the transport leaves the proxy closed, so that its owner sees
+        /// Faulted once a call has failed on the transport or the channel is closed, so that its
+        /// owner makes a new proxy.
+        /// </summary>
+        public new CommunicationState State
+        {
+            get
+            {
+                CommunicationState state = base.State;
+                return m_bDropped || state == CommunicationState.Closed ? CommunicationState.Faulted : state;
+            }
+        }
+
+        /// <summary>
+        /// A call that fails on the transport leaves the proxy faulted, so that its owner sees
         /// the link is gone and makes a new one; the failure still reaches the caller.
         /// </summary>
         private void Drop(Exception ex)
         {
             if (!(ex is FaultException))
             {
+                m_bDropped = true;
                 Abort();
             }
         }

@@ -103,16 +103,25 @@ namespace Sybenex.Utilities
         }
 
         /// <summary>
-        /// Stops the thread after the callback it is running, and drops the latched events.
+        /// Stops the thread, with the callback it is waiting in or running, and drops the latched
+        /// events: a waiting callback is aborted at once, a busy one when it has not ended within
+        /// a second. Called from that thread itself, it stops after the running callback.
         /// </summary>
         public void Abort()
         {
+            Thread thread;
             lock (m_objLock)
             {
+                thread = m_thread;
                 m_thread = null;
                 m_iGeneration++;
                 Array.Clear(m_bRaised, 0, m_bRaised.Length);
                 Monitor.PulseAll(m_objLock);
+            }
+            if (thread != null && thread != Thread.CurrentThread &&
+                ((thread.ThreadState & ThreadState.WaitSleepJoin) != 0 || !thread.Join(1000)))
+            {
+                thread.Abort();
             }
         }
 
