@@ -70,11 +70,12 @@ namespace Sybenex.FoundationServiceAgent.SybenexServices
 
         /// <summary>
         /// A call that fails on the transport leaves the proxy faulted, so that its owner sees
-        /// the link is gone and makes a new one; the failure still reaches the caller.
+        /// the link is gone and makes a new one; the failure still reaches the caller. A call
+        /// whose thread is aborted leaves the link as it is.
         /// </summary>
         private void Drop(Exception ex)
         {
-            if (!(ex is FaultException))
+            if (!(ex is FaultException) && !(ex is System.Threading.ThreadAbortException))
             {
                 m_bDropped = true;
                 Abort();

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -63,12 +64,14 @@ namespace Sybenex.Stubs.Server
             host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 1000, MaxConcurrentSessions = 1000, MaxConcurrentInstances = 1000 });
             host.AddServiceEndpoint(typeof(IServerService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iPort + "/SybenexServices");
             host.Open();
+            WakeQueuedAccepts(host);
             if (iStoragePort != 0)
             {
                 ServiceHost storage = new ServiceHost(new StorageService());
                 storage.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 1000, MaxConcurrentSessions = 1000, MaxConcurrentInstances = 1000 });
                 storage.AddServiceEndpoint(typeof(IStorageService), GlobalSettings.WCFSettings.GetNetTcpBinding, "net.tcp://127.0.0.1:" + iStoragePort + "/SybenexStorageService");
                 storage.Open();
+                WakeQueuedAccepts(storage);
             }
             if (iRenderingPort != 0)
             {
@@ -85,6 +88,44 @@ namespace Sybenex.Stubs.Server
             Console.WriteLine("SybenexServer listening on 127.0.0.1:" + iPort);
             Thread.Sleep(Timeout.Infinite);
             return 0;
+        }
+
+        /// <summary>
+        /// Mono's net.tcp listener misses the wake-up of a connection that is queued just as its
+        /// accept starts to wait, and then leaves that client unanswered until another one
+        /// connects. Every 200 ms this wakes a waiting accept while a connection is queued.
+        /// </summary>
+        private static void WakeQueuedAccepts(ServiceHost host)
+        {
+            object listener = host.ChannelDispatchers[0].Listener;
+            FieldInfo inner = listener.GetType().GetField("inner_listener", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (inner != null)
+            {
+                listener = inner.GetValue(listener);
+            }
+            FieldInfo queued = listener.GetType().GetField("accepted_clients", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo waiting = listener.GetType().GetField("accept_handles", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (queued == null || waiting == null)
+            {
+                return;
+            }
+            Thread thread = new Thread(() =>
+            {
+                while (true)
+                {
+                    Thread.Sleep(200);
+                    if (((ICollection)queued.GetValue(listener)).Count > 0)
+                    {
+                        IList handles = (IList)waiting.GetValue(listener);
+                        lock (((ICollection)handles).SyncRoot)
+                        {
+                            foreach (ManualResetEvent wait in handles) wait.Set();
+                        }
+                    }
+                }
+            });
+            thread.IsBackground = true;
+            thread.Start();
         }
     }
 }
