@@ -18,6 +18,7 @@ namespace Sybenex.Tests
 
         static LicenseFolders()
         {
+            ServerProcess.LoadSettings();
             SystemRoot = Path.Combine(Path.GetTempPath(), "sybenex-systemroot-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(SystemRoot, "System32"));
             Environment.SetEnvironmentVariable("SystemRoot", SystemRoot);

@@ -25,8 +25,29 @@ namespace Sybenex.Tests
 
         public ServerProcess()
         {
+            // Mono's net.tcp keeps a pool thread blocked in a read for each open link; the tests
+            // hold many, so the pool starts with enough threads not to wait for new ones.
+            ThreadPool.SetMinThreads(100, 100);
+            LoadSettings();
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Start();
+        }
+
+        private static readonly object s_objSettingsLock = new object();
+
+        /// <summary>
+        /// Reads the sections of the tests' config file, one thread at a time, before a test uses
+        /// them: Mono's configuration fails when two threads load it first at once.
+        /// </summary>
+        public static void LoadSettings()
+        {
+            lock (s_objSettingsLock)
+            {
+                foreach (string strSection in new[] { "appSettings", "CoreInterfaceSettings", "ProductVersion", "ControllerReconnectParameters" })
+                {
+                    System.Configuration.ConfigurationManager.GetSection(strSection);
+                }
+            }
         }
 
         public static int FreePort()

@@ -50,6 +50,8 @@ namespace Sybenex.Stubs.Server
                 Environment.SetEnvironmentVariable("SystemRoot", strSystemRoot);
             }
 
+            // Mono's net.tcp keeps a pool thread blocked in a read for each open session.
+            ThreadPool.SetMinThreads(100, 100);
             ServerService service = new ServerService(new ServerData(strData));
             new StatusService(service);
             new MessageService(service);
@@ -91,9 +93,11 @@ namespace Sybenex.Stubs.Server
         }
 
         /// <summary>
-        /// Mono's net.tcp listener misses the wake-up of a connection that is queued just as its
-        /// accept starts to wait, and then leaves that client unanswered until another one
-        /// connects. Every 200 ms this wakes a waiting accept while a connection is queued.
+        /// Works around two races of Mono's net.tcp listener, which leave a client unanswered:
+        /// it misses the wake-up of a connection queued just as its accept starts to wait, and
+        /// it stops accepting when a connection comes while it is still opening (a client that
+        /// reconnects to a restarted server). Every 200 ms this wakes a waiting accept while a
+        /// connection is queued, and starts an accept when one is left in the backlog.
         /// </summary>
         private static void WakeQueuedAccepts(ServiceHost host)
         {
@@ -105,22 +109,40 @@ namespace Sybenex.Stubs.Server
             }
             FieldInfo queued = listener.GetType().GetField("accepted_clients", BindingFlags.NonPublic | BindingFlags.Instance);
             FieldInfo waiting = listener.GetType().GetField("accept_handles", BindingFlags.NonPublic | BindingFlags.Instance);
-            if (queued == null || waiting == null)
+            FieldInfo socket = listener.GetType().GetField("tcp_listener", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo accepted = listener.GetType().GetMethod("TcpListenerAcceptedClient", BindingFlags.NonPublic | BindingFlags.Instance);
+            if (queued == null || waiting == null || socket == null || accepted == null)
             {
                 return;
             }
+            AsyncCallback accept = (AsyncCallback)Delegate.CreateDelegate(typeof(AsyncCallback), listener, accepted);
             Thread thread = new Thread(() =>
             {
+                bool bPending = false;
                 while (true)
                 {
                     Thread.Sleep(200);
-                    if (((ICollection)queued.GetValue(listener)).Count > 0)
+                    try
                     {
-                        IList handles = (IList)waiting.GetValue(listener);
-                        lock (((ICollection)handles).SyncRoot)
+                        System.Net.Sockets.TcpListener tcpListener = (System.Net.Sockets.TcpListener)socket.GetValue(listener);
+                        bool bWasPending = bPending;
+                        bPending = tcpListener != null && tcpListener.Pending();
+                        if (bPending && bWasPending)
                         {
-                            foreach (ManualResetEvent wait in handles) wait.Set();
+                            tcpListener.BeginAcceptTcpClient(accept, tcpListener);
                         }
+                        if (((ICollection)queued.GetValue(listener)).Count > 0)
+                        {
+                            IList handles = (IList)waiting.GetValue(listener);
+                            lock (((ICollection)handles).SyncRoot)
+                            {
+                                foreach (ManualResetEvent wait in handles) wait.Set();
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine("Accept watch: " + ex.Message);
                     }
                 }
             });
