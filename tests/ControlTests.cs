@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Concurrent;
+using System.Data;
 using System.Linq;
+using System.Reflection;
 using Sybenex.Runtime.Types;
 using Sybenex.ServiceAgent;
+using Sybenex.ServiceAgent.Common;
 using Sybenex.ServiceAgent.Controller;
 using Sybenex.ServiceAgent.Session;
+using Sybenex.ServiceAgent.SystemService;
 using Sybenex.ServiceAgent.Types;
 using Xunit;
 
@@ -137,6 +141,69 @@ namespace Sybenex.Tests
             m_server.Stop();
             Assert.Equal(SYBENEX_SERVER_STATUS.SYBENEX_SERVER_STATUS_NOT_CONNECTED, ServiceTests.Take(statuses, s => true));
             ServiceTests.Take(statuses, s => s == SYBENEX_SERVER_STATUS.SYBENEX_SERVER_STATUS_INVALID);
+        }
+    }
+
+    /// <summary>
+    /// The controller's frames as the receive loop hands them on, and the packets formed for it.
+    /// </summary>
+    public class ControllerMessageTests
+    {
+        private static readonly string s_strKeyCodes = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "KeyCodes.xml");
+
+        private static DataSet EmptyMap()
+        {
+            DataSet map = new DataSet();
+            map.Tables.Add();
+            return map;
+        }
+
+        [Fact]
+        public void FrameWhoseLengthIsSplitAcrossReadsIsReadWhole()
+        {
+            ManageController controller = new ManageController();
+            controller.Initialize("127.0.0.1", 1, s_strKeyCodes, EmptyMap(), EmptyMap(), 1, 100, 100, 1000);
+            // Cleaned up and initialized again, it reads like a new one.
+            controller.CleanUp();
+            Assert.Equal(TRESULT.S_OK, controller.Initialize("127.0.0.1", 1, s_strKeyCodes, EmptyMap(), EmptyMap(), 1, 100, 100, 1000));
+            BlockingCollection<SybenexMonitorData> monitors = new BlockingCollection<SybenexMonitorData>();
+            controller.SubscribeCallback((sender, data) => monitors.Add(data.MonitorData));
+
+            // A monitor data frame, camera 42, read as its low length byte, then the high one with
+            // part of the body, then the rest.
+            byte[] frame = { 14, 0, 1, 0, 63, 1, 2, 3, 0, 0, 0, 0, 0, 42, 0, 0 };
+            MethodInfo read = typeof(ManageController).GetMethod("ReadData", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (byte[] part in new[] { frame.Take(1).ToArray(), frame.Skip(1).Take(6).ToArray(), frame.Skip(7).ToArray() })
+            {
+                read.Invoke(controller, new object[] { part, part.Length, null });
+            }
+            SybenexMonitorData monitor;
+            Assert.True(monitors.TryTake(out monitor));
+            Assert.Equal(42, monitor.CameraNumber);
+        }
+
+        [Fact]
+        public void ShortAuthReplyIsRefusedAndHaltSendsNoSpeedDigits()
+        {
+            ControllerMsgHandler handler = new ControllerMsgHandler();
+            Assert.Equal(TRESULT.S_OK, handler.Initialize(s_strKeyCodes, EmptyMap(), EmptyMap()));
+            DumpMesg shortReply = new DumpMesg(4);
+            shortReply.Buff[3] = 8;
+            SybenexClientAuthRes reply;
+            Assert.Equal(TRESULT.E_PARSE_DATA, handler.ParseAuthPacket(shortReply, out reply));
+
+            // A halt after a command with a speed in the same batch is sent as it is alone.
+            structMessage wash = new structMessage();
+            wash.Initialize();
+            wash.lCommand = (long)SYBENEX_CONTROL_COMMAND.WASH;
+            wash.lSpeed = 3;
+            structMessage halt = wash;
+            halt.lCommand = (long)SYBENEX_CONTROL_COMMAND.PTZ_HALT;
+            byte[] both, washAlone, haltAlone;
+            handler.FormPacket(new[] { wash, halt }, out both);
+            handler.FormPacket(new[] { wash }, out washAlone);
+            handler.FormPacket(new[] { halt }, out haltAlone);
+            Assert.Equal(washAlone.Concat(haltAlone), both);
         }
     }
 }

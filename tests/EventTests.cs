@@ -111,6 +111,15 @@ namespace Sybenex.Tests
             Assert.Equal(2, history.DataSet.Tables[0].Rows.Count);
             Assert.Equal(new[] { "EventID", "Description" }, history.DataSet.Tables[0].Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
             Assert.All(history.DataSet.Tables[0].Rows.Cast<System.Data.DataRow>(), r => Assert.Equal("history 21", r["Description"]));
+
+            // Text values of an in list are sent as parameters.
+            Assert.Equal(TRESULT.S_OK, events.GetEventHistory("<EventHistoryQuery><outputFields><EventID /></outputFields><Description /><in><values><value>history 21</value><value>history 22</value></values></in></EventHistoryQuery>", out requestId));
+            history = ServiceTests.Take(answers, a => a.RequestId == requestId);
+            Assert.Equal(TRESULT.S_OK, history.Result);
+            Assert.Equal(3, history.DataSet.Tables[0].Rows.Count);
+            // A query that cannot be formed, for an unknown operator or a missing one, is not sent.
+            Assert.Equal(TRESULT.DATA_SERIALIZATION_FAILED, events.GetEventHistory("<EventHistoryQuery><outputFields /><EventType operator=\"contains\">21</EventType></EventHistoryQuery>", out requestId));
+            Assert.Equal(TRESULT.DATA_SERIALIZATION_FAILED, events.GetEventHistory("<EventHistoryQuery><outputFields /><EventType>21</EventType></EventHistoryQuery>", out requestId));
             session.Disconnect();
         }
 

@@ -52,6 +52,10 @@ namespace Sybenex.Tests
             Assert.Equal(TRESULT.TR_OK, status.SetStatus("<?xml version=\"1.0\"?><StatusEvent><DeviceNumber>2</DeviceNumber><DeviceTypeGroup>1</DeviceTypeGroup><StatusType>1</StatusType><StatusValue>5</StatusValue></StatusEvent>", out requestId));
             Assert.Equal(TRESULT.TR_OK, Take(answers, a => a.RequestId == requestId).Result);
             Assert.Equal(5, Take(answers, a => a.FunctionType == FUNCTION_TYPE.STATUS_CALLBACK).StatusEvent.StatusValue);
+            // A declaration in single quotes is dropped as well.
+            Assert.Equal(TRESULT.TR_OK, status.SetStatus("<?xml version='1.0' ?><StatusEvent><DeviceNumber>2</DeviceNumber><DeviceTypeGroup>1</DeviceTypeGroup><StatusType>1</StatusType><StatusValue>6</StatusValue></StatusEvent>", out requestId));
+            Assert.Equal(TRESULT.TR_OK, Take(answers, a => a.RequestId == requestId).Result);
+            Assert.Equal(6, Take(answers, a => a.FunctionType == FUNCTION_TYPE.STATUS_CALLBACK).StatusEvent.StatusValue);
 
             Assert.Equal(TRESULT.TR_OK, status.ReloadDevice(1, 2, out requestId));
             Take(answers, a => a.RequestId == requestId);

@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using Sybenex.Runtime.Types;
 using Sybenex.ServiceAgent;
+using Sybenex.ServiceAgent.Controller;
 using Sybenex.ServiceAgent.Session;
 using Xunit;
 
@@ -115,6 +116,37 @@ namespace Sybenex.Tests
             Assert.Equal(SYBENEX_SERVER_STATUS.CONNECTED, Next(statuses));
             Assert.Equal(8, ((ISybenexSession)session).UserID);
             Assert.Equal(TRESULT.TR_OK, session.Disconnect());
+        }
+
+        [Fact]
+        public void ControlIsMadeForALoggedOnUserAndCleanUpClosesItsLink()
+        {
+            SybenexSession session = NewSession();
+            object control;
+            // Without a user's key maps the control cannot be made, and it is not kept.
+            Assert.NotEqual(TRESULT.TR_OK, session.GetObject(SESSION_TYPE.CONTROL, out control));
+            Assert.Equal(TRESULT.TR_OK, session.Connect(m_server.ConnectXml("operator", "operator", m_server.ControllerPort)));
+            Assert.Equal(TRESULT.TR_OK, session.Disconnect());
+            Assert.Equal(TRESULT.TR_FAIL, session.GetObject(SESSION_TYPE.CONTROL, out control));
+            Assert.Null(control);
+
+            Assert.Equal(TRESULT.TR_OK, session.Connect(m_server.ConnectXml("operator", "operator", m_server.ControllerPort)));
+            SybenexControl made = ServerProcess.Service<SybenexControl>(session, SESSION_TYPE.CONTROL);
+            BlockingCollection<SYBENEX_SERVER_STATUS> statuses = new BlockingCollection<SYBENEX_SERVER_STATUS>();
+            made.SubscribeForControllerStatusCallback(statuses.Add);
+            Assert.Equal(TRESULT.SYBENEX_SUCCESS, made.SingOn(1, 7, "1234", "tests", "0"));
+            ServiceTests.Take(statuses, s => s == SYBENEX_SERVER_STATUS.SYBENEX_SERVER_STATUS_CONNECTED);
+            Assert.Equal(1, ControllerLinks());
+            session.Disconnect();
+            Assert.Equal(TRESULT.TR_OK, session.CleanUp());
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(0, ControllerLinks());
+        }
+
+        private int ControllerLinks()
+        {
+            return System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == m_server.ControllerPort && c.State == System.Net.NetworkInformation.TcpState.Established);
         }
 
         private static SYBENEX_SERVER_STATUS Next(BlockingCollection<SYBENEX_SERVER_STATUS> statuses)

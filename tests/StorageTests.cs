@@ -54,6 +54,28 @@ namespace Sybenex.Tests
         }
 
         [Fact]
+        public void QueryBySegmentKeepsTheTimeAndSegmentBounds()
+        {
+            int camera = new Random().Next(1000, 100000);
+            uint inRange, otherSegments, otherTime, otherCamera;
+            m_storage.AddClipDetail(camera, m_day.AddHours(1), m_day.AddHours(2), ClipEventType.Alarm, 1, 5, m_day.AddDays(7), 0, 1, out inRange);
+            m_storage.AddClipDetail(camera, m_day.AddHours(1), m_day.AddHours(2), ClipEventType.Alarm, 20, 30, m_day.AddDays(7), 0, 1, out otherSegments);
+            m_storage.AddClipDetail(camera, m_day.AddHours(9), m_day.AddHours(10), ClipEventType.Alarm, 1, 5, m_day.AddDays(7), 0, 1, out otherTime);
+            m_storage.AddClipDetail(camera + 1, m_day.AddHours(1), m_day.AddHours(2), ClipEventType.Alarm, 1, 5, m_day.AddDays(7), 0, 1, out otherCamera);
+
+            m_storage.GetClipDetailsListBySegment(m_day, m_day.AddHours(4), 1, 10, camera, "segment-" + camera);
+            Assert.Equal(new[] { inRange }, ServiceTests.Take(m_clips, a => a.Item2 == "segment-" + camera).Item1.Cast<ClipDetails>().Select(c => c.ClipID));
+            m_storage.GetClipDetailsListBySegment(m_day, m_day.AddHours(4), 1, 10, new[] { camera, camera + 1 }, "segments-" + camera);
+            Assert.Equal(new[] { inRange, otherCamera }, ServiceTests.Take(m_clips, a => a.Item2 == "segments-" + camera).Item1.Cast<ClipDetails>().Select(c => c.ClipID).OrderBy(id => id));
+        }
+
+        [Fact]
+        public void StorageThatCannotBeReachedIsReported()
+        {
+            Assert.Equal(TRESULT.TRESULT_ERROR_STORAGE_FAIL, new SybenexStorage().Initialize("127.0.0.1", ServerProcess.FreePort().ToString()));
+        }
+
+        [Fact]
         public void DeletedClipsAreNoLongerReturned()
         {
             int camera = new Random().Next(1000, 100000);

@@ -288,7 +288,7 @@ namespace Sybenex.ServiceAgent
 
         /// <summary>
         /// Safe to call more than once: after a successful shutdown the queue is null and later
-        /// calls do nothing. If Shutdown throws, the queue reference is kept and the error is only
+        /// calls, and events that arrive after it, do nothing. If Shutdown throws, the queue reference is kept and the error is only
         /// traced.
         /// </summary>
         public void Cleanup()
@@ -315,7 +315,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnServerEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.SERVER_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.SERVER_EVENT, EventMsg));
             }
         }
 
@@ -323,7 +323,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnClientEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.CLIENT_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIENT_EVENT, EventMsg));
             }
         }
 
@@ -340,7 +340,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnStreamDeviceEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.DEVICE_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.DEVICE_EVENT, EventMsg));
             }
         }
 
@@ -348,7 +348,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnRendererEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.DEVICE_RENDERER_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.DEVICE_RENDERER_EVENT, EventMsg));
             }
         }
 
@@ -356,7 +356,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnImageEditorEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.IMAGE_EDITOR_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.IMAGE_EDITOR_EVENT, EventMsg));
             }
         }
 
@@ -364,7 +364,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnClipManagerEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.CLIP_MANAGER_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIP_MANAGER_EVENT, EventMsg));
             }
         }
 
@@ -372,7 +372,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnClipRendererEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.CLIP_RENDERER_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIP_RENDERER_EVENT, EventMsg));
             }
         }
 
@@ -380,7 +380,7 @@ namespace Sybenex.ServiceAgent
         {
             if (m_OnClipWriterEvent != null)
             {
-                AsyncExecution.EnqueueData(new EventMsg(enumEventType.CLIP_WRITER_EVENT, EventMsg));
+                AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIP_WRITER_EVENT, EventMsg));
             }
         }
 

@@ -1013,7 +1013,7 @@ namespace Sybenex.ServiceAgent
 
                     Log(strFunctionName, SYBENEX_LOG_TYPE.LOG_VERBOSE, "Creating the renderingEventsink remote object.");
                     System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider serverProvider = new System.Runtime.Remoting.Channels.BinaryServerFormatterSinkProvider();
-                    serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+                    serverProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
                     IDictionary optiPropsSp = new Hashtable();
                     optiPropsSp["name"] = "SybenexRendererTCP";
                     optiPropsSp["port"] = 0;

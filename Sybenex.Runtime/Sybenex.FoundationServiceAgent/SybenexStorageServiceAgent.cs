@@ -28,6 +28,8 @@ namespace Sybenex.FoundationServiceAgent
         [OperationContract(IsOneWay = true)] void GetClipDetailsListByDateAndCameraArray(DateTime startTime, DateTime endTime, int[] cameraID, string ClientGUID);
         [OperationContract(IsOneWay = true)] void GetClipDetailsListByDateAndTypeAndCameraArray(DateTime startTime, DateTime endTime, int[] cameraID, int[] type, string ClientGUID);
         [OperationContract(IsOneWay = true)] void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, string ClientGUID);
+        [OperationContract(IsOneWay = true, Name = "GetClipDetailsListBySegmentAndCamera")] void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, int cameraID, string ClientGUID);
+        [OperationContract(IsOneWay = true, Name = "GetClipDetailsListBySegmentAndCameraArray")] void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, int[] cameraID, string ClientGUID);
         [OperationContract(IsOneWay = true)] void GetClipDetailsListByDeleteStatus(int DeletionStatus, int MaxNumberOfRecords, string ClientGUID);
         [OperationContract(IsOneWay = true)] void GetClipDetailsListByDeleteStatusByCamera(int DeletionStatus, int cameraID, string ClientGUID);
         [OperationContract] TRESULT UpdateDeleteStatus(uint[] clipIDList, int DeletionStatus);
@@ -136,6 +138,8 @@ namespace Sybenex.FoundationServiceAgent
         public void GetClipDetailsListByDateAndCameraArray(DateTime startTime, DateTime endTime, int[] cameraID, string ClientGUID) { m_objChannel.GetClipDetailsListByDateAndCameraArray(startTime, endTime, cameraID, ClientGUID); }
         public void GetClipDetailsListByDateAndTypeAndCameraArray(DateTime startTime, DateTime endTime, int[] cameraID, int[] type, string ClientGUID) { m_objChannel.GetClipDetailsListByDateAndTypeAndCameraArray(startTime, endTime, cameraID, type, ClientGUID); }
         public void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, string ClientGUID) { m_objChannel.GetClipDetailsListBySegment(startTime, endTime, startSegment, endSegment, ClientGUID); }
+        public void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, int cameraID, string ClientGUID) { m_objChannel.GetClipDetailsListBySegment(startTime, endTime, startSegment, endSegment, cameraID, ClientGUID); }
+        public void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, int[] cameraID, string ClientGUID) { m_objChannel.GetClipDetailsListBySegment(startTime, endTime, startSegment, endSegment, cameraID, ClientGUID); }
         public void GetClipDetailsListByDeleteStatus(int DeletionStatus, int MaxNumberOfRecords, string ClientGUID) { m_objChannel.GetClipDetailsListByDeleteStatus(DeletionStatus, MaxNumberOfRecords, ClientGUID); }
         public void GetClipDetailsListByDeleteStatusByCamera(int DeletionStatus, int cameraID, string ClientGUID) { m_objChannel.GetClipDetailsListByDeleteStatusByCamera(DeletionStatus, cameraID, ClientGUID); }
         public TRESULT UpdateDeleteStatus(uint[] clipIDList, int DeletionStatus) { return m_objChannel.UpdateDeleteStatus(clipIDList, DeletionStatus); }

@@ -76,7 +76,8 @@ namespace Sybenex.Stubs.Server
                     response = ServerService.Reply(request, TRESULT.S_OK, string.Empty);
                     lock (m_history)
                     {
-                        response.DataSet = ServerData.Query(m_history, ServerData.Arguments(request)[0]);
+                        string[] arrArguments = ServerData.Arguments(request);
+                        response.DataSet = ServerData.Query(m_history, arrArguments[0], arrArguments.Skip(1).ToArray());
                     }
                     return response;
                 case FUNCTION_TYPE.ActionOnEvent:

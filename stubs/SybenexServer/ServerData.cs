@@ -62,9 +62,11 @@ namespace Sybenex.Stubs.Server
         /// <summary>
         /// Runs "select fields from table where condition" over a table: the condition in the
         /// DataTable expression language, which reads SQL's comparisons, AND, OR, IN and LIKE.
+        /// A parameter @pN stands for arrValues[N], put in as a string literal.
         /// </summary>
-        public static DataSet Query(DataTable table, string strSql)
+        public static DataSet Query(DataTable table, string strSql, params string[] arrValues)
         {
+            strSql = System.Text.RegularExpressions.Regex.Replace(strSql, @"@p(\d+)", p => "'" + arrValues[int.Parse(p.Groups[1].Value)].Replace("'", "''") + "'");
             System.Text.RegularExpressions.Match sql = System.Text.RegularExpressions.Regex.Match(strSql,
                 @"^\s*select\s+(?<fields>.+?)\s+from\s+(?<table>\w+)(\s+where(?<where>.*))?$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
             if (!sql.Success || !string.Equals(sql.Groups["table"].Value, table.TableName, StringComparison.OrdinalIgnoreCase))

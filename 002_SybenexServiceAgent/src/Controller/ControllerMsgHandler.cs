@@ -330,7 +330,7 @@ namespace Sybenex.ServiceAgent.Controller
 
         /// <summary>
         /// One line: header + keycode + ',' + "1" + CR. If lNumber is not in htblKeyCodes, the null
-        /// unbox throws here; it is logged and "" is returned, not null.
+        /// unbox throws here; it is logged and null is returned.
         /// </summary>
         private string FormDataPacket(long lNumber)
         {
@@ -342,7 +342,7 @@ namespace Sybenex.ServiceAgent.Controller
             catch (Exception ex)
             {
                 Log("FormDataPacket", SYBENEX_LOG_TYPE.ERROR, ex.Message);
-                return "";
+                return null;
             }
         }
 
@@ -359,7 +359,7 @@ namespace Sybenex.ServiceAgent.Controller
             catch (Exception ex)
             {
                 Log("FormDataPacket_WithSpeed", SYBENEX_LOG_TYPE.ERROR, ex.Message);
-                return "";
+                return null;
             }
         }
 
@@ -376,7 +376,7 @@ namespace Sybenex.ServiceAgent.Controller
             catch (Exception ex)
             {
                 Log("FormPTZHaltPacket", SYBENEX_LOG_TYPE.ERROR, ex.Message);
-                return "";
+                return null;
             }
         }
 
@@ -464,6 +464,7 @@ namespace Sybenex.ServiceAgent.Controller
                     {
                         // The halt line is sent with value 0, and 702 is also left out of the
                         // footer further down.
+                        bVariable = false;
                         strTemp = FormPTZHaltPacket(702L);
                     }
                         // If PanTilt combined command is to be send as two seperate PanTilt commands
@@ -471,6 +472,7 @@ namespace Sybenex.ServiceAgent.Controller
                     {
                         // Command 706 is sent as keycode 705 followed by 706. objPTZHalt only
                         // holds the 705 command number.
+                        bVariable = false;
                         structMessage objPTZHalt = new structMessage();
                         objPTZHalt.Initialize();
                         objPTZHalt.lCommand = 705L;
@@ -484,14 +486,13 @@ namespace Sybenex.ServiceAgent.Controller
                     else
                     {
                         // Only commands in this branch get their speed sent again as separate
-                        // digit packets. bVariable is not reset for 702 or 706, so those keep the
-                        // value left by the previous message in the array.
+                        // digit packets.
                         bVariable = true;
                         strTemp = FormDataPacket(objMessage[i].lCommand);
                     }
 
-                    // The helpers return "" and not null when they fail, so this check does not
-                    // catch a missing keycode. The empty line just adds nothing to the packet.
+                    // The helpers return null when the keycode is missing, and the packet is
+                    // refused.
                     if (strTemp == null)
                     {
                         Log("FormPacket", SYBENEX_LOG_TYPE.FAILURE, "Formation of command packet failed");
@@ -857,8 +858,8 @@ namespace Sybenex.ServiceAgent.Controller
 
         /// <summary>
         /// Status 8 is the only accepted reply. On success it sets the keyboard id used in every
-        /// later header, and the monitor number. D.Len must be at least the size of
-        /// SybenexClientAuthRes, or PtrToStructure reads past the copied bytes.
+        /// later header, and the monitor number. A reply shorter than SybenexClientAuthRes is
+        /// refused.
         /// </summary>
         public TRESULT ParseAuthPacket(DumpMesg D, out SybenexClientAuthRes objAuthPacket)
         {
@@ -867,6 +868,11 @@ namespace Sybenex.ServiceAgent.Controller
 
             try
             {
+                if (D.Len < Marshal.SizeOf(typeof(SybenexClientAuthRes)))
+                {
+                    Log("ParseAuthPacket", SYBENEX_LOG_TYPE.FAILURE, "Authentication packet too short");
+                    return TRESULT.E_PARSE_DATA;
+                }
                 byte[] serializablePacket = new byte[D.Len];
                 Array.Copy(D.Buff, 0, serializablePacket, 0, D.Len);
 
@@ -898,7 +904,7 @@ namespace Sybenex.ServiceAgent.Controller
 
         /// <summary>
         /// The first 2 bytes of the reply are skipped and the rest is read as SybenexMonitorData.
-        /// D.Len must be at least 2 plus that struct's size.
+        /// A reply shorter than 2 plus that struct's size is refused.
         /// </summary>
         public TRESULT ParseDataPacket(DumpMesg D, out SybenexControlData objSybenexControlData)
         {
@@ -908,6 +914,11 @@ namespace Sybenex.ServiceAgent.Controller
             try
             {
                 objSybenexControlData.ctrlCBType = SYBENEX_CONTROL_CALLBACK.MONITOR;
+                if (D.Len - iTrackRawSize < Marshal.SizeOf(typeof(SybenexMonitorData)))
+                {
+                    Log("ParseDataPacket", SYBENEX_LOG_TYPE.FAILURE, "Data packet too short");
+                    return TRESULT.E_PARSE_DATA;
+                }
                 byte[] serializablePacket = new byte[D.Len];
                 Array.Copy(D.Buff, 0, serializablePacket, 0, D.Len);
 

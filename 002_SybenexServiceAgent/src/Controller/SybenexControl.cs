@@ -139,7 +139,11 @@ namespace Sybenex.ServiceAgent.Controller
             // SYBENEX_ERROR_INSUFFICIENTRESOURCES rather than thrown to the COM caller.
             try
             {
-                //Initialize Logger
+                //Initialize Logger, after releasing the one of an earlier Initialize
+                if (m_objLogger != null)
+                {
+                    m_objLogger.Cleanup();
+                }
                 m_objLogger = new SybenexLogger();
                 // The logger is created first, so the Log calls that follow go to it instead of
                 // falling back to Trace.

@@ -178,6 +178,8 @@ namespace Sybenex.ServiceAgent.Session
                     m_objManageServer = (ManageServer)objRuntimeData;
                 }
 
+                // Made before the subscription, so a CleanUp after a failed Initialize removes it.
+                m_objLockCleanup = new object();
                 // Lets the server connection push refreshed user details into this session;
                 // CleanUp removes the subscription so a disposed session is not called back.
                 m_objManageServer.SubscribeNotifyClientIDCB(this.UpdateClientID);
@@ -286,8 +288,6 @@ namespace Sybenex.ServiceAgent.Session
                 mWorkstationID = 0;
                 m_iLanguageID = 1033;
                 mVideoOutputID = 0;
-
-                m_objLockCleanup = new object();
 
                 return (TRESULT.TR_OK);
             }
@@ -672,7 +672,8 @@ namespace Sybenex.ServiceAgent.Session
                 {
                     case SESSION_TYPE.CONTROL:
                         // Needs a logged-on user, because the key code and parameter maps come
-                        // from the user details; with none the call fails inside the catch.
+                        // from the user details; with none the call fails inside the catch,
+                        // which drops the control again.
                         if (null == m_objControl)
                         {
                             m_objControl = new SybenexControl();
@@ -681,11 +682,12 @@ namespace Sybenex.ServiceAgent.Session
                                     m_objCUser.dsOperationKeycodeMap, m_objCUser.dsVariableParamMap,
                                     m_iControllerReconnectCount, m_iControllerReconnectInterval,
                                     m_iControllerSleepInterval, m_iControllerConnectionTimeoutInterval);
-                            // A sub-service that fails to initialize is cleaned up but stays in
-                            // its field, so the next request returns it without trying again.
+                            // A sub-service that fails to initialize is cleaned up and dropped,
+                            // so the next request tries again.
                             if (TRESULT.TR_OK != eResult)
                             {
                                 m_objControl.CleanUp();
+                                m_objControl = null;
                                 return (eResult);
                             }
                         }
@@ -700,6 +702,7 @@ namespace Sybenex.ServiceAgent.Session
                             if (TRESULT.TR_OK != eResult)
                             {
                                 m_objEventManager.CleanUp();
+                                m_objEventManager = null;
                                 return (eResult);
                             }
                         }
@@ -714,6 +717,7 @@ namespace Sybenex.ServiceAgent.Session
                             if (TRESULT.TR_OK != eResult)
                             {
                                 m_objStatus.CleanUp();
+                                m_objStatus = null;
                                 return (eResult);
                             }
                         }
@@ -729,6 +733,7 @@ namespace Sybenex.ServiceAgent.Session
                             if (TRESULT.TR_OK != eResult)
                             {
                                 m_objConfigure.CleanUp();
+                                m_objConfigure = null;
                                 return (eResult);
                             }
                         }
@@ -743,6 +748,7 @@ namespace Sybenex.ServiceAgent.Session
                             if (TRESULT.TR_OK != eResult)
                             {
                                 m_objLog.CleanUp();
+                                m_objLog = null;
                                 return (eResult);
                             }
                         }
@@ -757,6 +763,7 @@ namespace Sybenex.ServiceAgent.Session
                             if (TRESULT.TR_OK != eResult)
                             {
                                 m_objMessage.CleanUp();
+                                m_objMessage = null;
                                 return (eResult);
                             }
                         }
@@ -771,6 +778,7 @@ namespace Sybenex.ServiceAgent.Session
                             if (TRESULT.TR_OK != eResult)
                             {
                                 m_objSystem.CleanUp();
+                                m_objSystem = null;
                                 return (eResult);
                             }
                         }
@@ -785,10 +793,11 @@ namespace Sybenex.ServiceAgent.Session
                             
                             if (TRESULT.TR_OK != eResult)
                             {
-                                // CleanUp is called through the concrete type, and its result
-                                // replaces the original error code that is returned.
+                                // CleanUp is called through the concrete type; the original error
+                                // code is returned.
                                 SybenexLicenseReceiver objSybenexLicenseReceiver = (SybenexLicenseReceiver)m_ISybenexLicenseReceiver;
-                                eResult = objSybenexLicenseReceiver.CleanUp();
+                                objSybenexLicenseReceiver.CleanUp();
+                                m_ISybenexLicenseReceiver = null;
                                 
                                 return (eResult);
                             }
@@ -803,9 +812,14 @@ namespace Sybenex.ServiceAgent.Session
             }
             catch (Exception exception)
             {
-                // An exception is only logged, and the method still returns TR_OK with a null
-                // object, so callers must check objData as well as the result.
+                // Only the creation of a control can throw: the control it made is dropped, so a
+                // request after logon makes it anew.
                 Log("GetObject", SYBENEX_LOG_TYPE.EXCEPTION, exception.Message);
+                if (SESSION_TYPE.CONTROL == eSessionType)
+                {
+                    m_objControl = null;
+                }
+                return (TRESULT.TR_FAIL);
             }
             
             return (TRESULT.TR_OK);
@@ -829,8 +843,7 @@ namespace Sybenex.ServiceAgent.Session
         }
 
         /// <summary>
-        /// An exception is logged and reported as TR_OK, so the caller cannot tell that the
-        /// subscription failed.
+        /// An exception is logged and reported as TR_FAIL.
         /// </summary>
         public TRESULT SubscribeForServerStatusCallback(OnSybenexServerStatusCallbackHandler dlgStatusCbHandler)
         {
@@ -842,7 +855,7 @@ namespace Sybenex.ServiceAgent.Session
             {
                 Log("SubscribeForServerStatusCallback", SYBENEX_LOG_TYPE.EXCEPTION, exception.Message);
             }
-            return (TRESULT.TR_OK);
+            return (TRESULT.TR_FAIL);
         }
 
         public TRESULT UnSubscribeForServerStatusCallback(OnSybenexServerStatusCallbackHandler dlgStatusCbHandler)

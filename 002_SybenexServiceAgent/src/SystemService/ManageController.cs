@@ -132,6 +132,9 @@ namespace Sybenex.ServiceAgent.SystemService
                 }
                 m_ConnectEventRaise = new ManualResetEvent(false);
                 m_eReconnect = new ManualResetEvent(false);
+                StringLeft = new byte[4096];
+                m_Lenleft = 0;
+                m_objLockServerStatus = new object();
                 m_boolIsCleanupCalled = false;
                 m_strControllerIPAddress = strIPAddress;
                 m_iControllerPortNumber = iPortNumber;
@@ -155,10 +158,15 @@ namespace Sybenex.ServiceAgent.SystemService
         public TRESULT CleanUp()
         {
             eReadState = READ_STATE.READ_STATE_CLOSE;
+            TRESULT eCleanUpResult = TRESULT.S_OK;
             try
             {
                 Log("CleanUp", SYBENEX_LOG_TYPE.FUNCTION, "ENTER");
                 m_boolIsCleanupCalled = true;
+                if (m_objTcpIPClientTx != null)
+                {
+                    m_objTcpIPClientTx.CloseConnection();
+                }
                 m_objTcpIPClientTx = null;
                 StringLeft = null;
                 m_objLockServerStatus = null;
@@ -174,11 +182,8 @@ namespace Sybenex.ServiceAgent.SystemService
                 }
                 if (objMsgHandler != null)
                 {
-                    TRESULT eTRetVal = objMsgHandler.CleanUp();
-                    if (eTRetVal != TRESULT.S_OK)
-                    {
-                        return (eTRetVal);
-                    }
+                    // A failed handler cleanup is returned once the rest is released too.
+                    eCleanUpResult = objMsgHandler.CleanUp();
                     objMsgHandler = null;
                 }
                 if (m_thReconnect != null)
@@ -198,7 +203,7 @@ namespace Sybenex.ServiceAgent.SystemService
                     m_objLogger.Cleanup();
                     m_objLogger = null;
                 }
-                return (TRESULT.S_OK);
+                return (eCleanUpResult);
             }
             catch (Exception ex)
             {
@@ -369,7 +374,8 @@ namespace Sybenex.ServiceAgent.SystemService
                     eTRetVal = objMsgHandler.FormAuthPacket(lKeyBoardID, lOperatorID, strPIN, strIPAddress, out arrPacket);
                     if ((arrPacket == null) || (eTRetVal != TRESULT.S_OK))
                     {
-
+                        m_objTcpIPClientTx.CloseConnection();
+                        m_objTcpIPClientTx = null;
                         eTRetVal = TRESULT.ERROR_SYBENEX_CONNECTION_FAILED;
                         Log("ControllerConnect", SYBENEX_LOG_TYPE.ERROR, "Connection request failed");
                         return (eTRetVal);
@@ -831,6 +837,9 @@ namespace Sybenex.ServiceAgent.SystemService
                                     m_Lenleft += 2;
                                     break;
                                 case 2:
+                                    // The low byte is still first in StringLeft; the high byte
+                                    // follows it.
+                                    m_Lenleft++;
                                     StringLeft[m_Lenleft++] = pData[tmp - 1];
                                     break;
                                 case 3:

@@ -265,23 +265,33 @@ namespace Sybenex.ServiceAgent.SystemService
                     mServerConectionThread = null;
                 }
 
+                if (mServerDisconnectThread != null)
+                {
+                    mServerDisconnectThread.Cleanup();
+                    mServerDisconnectThread = null;
+                }
+
                 if (mConnectWaitEvent != null)
                 {
+                    mConnectWaitEvent.Close();
                     mConnectWaitEvent = null;
                 }
 
                 if (mDisconnectWaitEvent != null)
                 {
+                    mDisconnectWaitEvent.Close();
                     mDisconnectWaitEvent = null;
                 }
 
                 if (mPingTimeoutEvent != null)
                 {
+                    mPingTimeoutEvent.Close();
                     mPingTimeoutEvent = null;
                 }
 
                 if (mReconnectTimeoutEvent != null)
                 {
+                    mReconnectTimeoutEvent.Close();
                     mReconnectTimeoutEvent = null;
                 }
 
@@ -1089,8 +1099,12 @@ namespace Sybenex.ServiceAgent.SystemService
                         Log("LogOff", Sybenex.Utilities.SYBENEX_LOG_TYPE.INFORM, "Raising RAISE_DISCONNECT_EVENT");
                         mServerDisconnectThread.SetEvent(RAISE_DISCONNECT_EVENT, null, strClientId);
                         Log("LogOff", Sybenex.Utilities.SYBENEX_LOG_TYPE.INFORM, "SetEvent done");
-                        // Added some amount of extra time for processing.
-                        mDisconnectWaitEvent.WaitOne(30000, false);
+                        // Added some amount of extra time for processing. A logoff that has not
+                        // ended by then has failed.
+                        if (!mDisconnectWaitEvent.WaitOne(30000, false))
+                        {
+                            mConnectResult = Sybenex.Runtime.Types.TRESULT.TR_E_LOGOFF_FAILED;
+                        }
                         mDisconnectWaitEvent.Reset();
                         mServerDisconnectThread.Abort();
                         mServerConectionThread.Abort();
@@ -1138,10 +1152,9 @@ namespace Sybenex.ServiceAgent.SystemService
         /// <returns></returns>
         public long GetRequestID()
         {
-            // Request ids start at 1 after construction or CleanUp and rise by one per call. The
-            // increment has no lock, so concurrent callers may get the same id.
-            m_lRequestID++;
-            return m_lRequestID;
+            // Request ids start at 1 after construction or CleanUp and rise by one per call; the
+            // increment is atomic, so concurrent callers get different ids.
+            return Interlocked.Increment(ref m_lRequestID);
         }
 
         /// <summary>
@@ -1600,7 +1613,7 @@ namespace Sybenex.ServiceAgent.SystemService
 
         public Sybenex.Runtime.Types.TRESULT UnSubscribeServerStatusCB(OnSybenexServerStatusCallbackHandler dlgStatusCbHandler)
         {
-            m_objLogger.Log("UnSubscribeServerStatusCB", Sybenex.Utilities.SYBENEX_LOG_TYPE.INFORM, "ManageServer:UnSubscribeServerStatusCB::ENTER");
+            Log("UnSubscribeServerStatusCB", Sybenex.Utilities.SYBENEX_LOG_TYPE.INFORM, "ManageServer:UnSubscribeServerStatusCB::ENTER");
             this.OnSybenexServerStatusCallback -= dlgStatusCbHandler;
             return Sybenex.Runtime.Types.TRESULT.TR_OK;
         }

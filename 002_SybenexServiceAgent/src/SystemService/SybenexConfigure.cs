@@ -66,6 +66,8 @@ namespace Sybenex.ServiceAgent.SystemService
         private bool m_boolIsUpdateSynchronousCall;
         // The following variable would be used while passing the information received from the server to the client
         private SybenexConfigData m_objSybenexConfigData;
+        // The same for the answer to a synchronous update
+        private SybenexConfigData m_objSybenexUpdateConfigData;
         //creating an async queue object to hold the async operations
         private AsyncQueue m_qAsyncData;
         //this holds the time period in milliseconds within which update on server needs to be completed
@@ -171,17 +173,17 @@ namespace Sybenex.ServiceAgent.SystemService
                     Log("Initialize", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "XML Schema load failed");
                     return eTRESULT;
                 }
+                //initialising the Async queue, before the subscription can hand it data
+                m_qAsyncData = new AsyncQueue()
+                {
+                };
+                m_qAsyncData.Initialise(ReceiveEventThread, m_strClassName);
                 eTRESULT = m_objManageServer.SubscribeCB(m_strClientID, SESSION_TYPE.ENUM_SESSION_TYPE_CONFIGURATION, ReceiveData);
                 if (eTRESULT != TRESULT.SRESULT_SUCCESS)
                 {
                     Log("Initialize", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "Subscription to SybenexServer callback failed");
                     return eTRESULT;
                 }
-                //initialising the Async queue
-                m_qAsyncData = new AsyncQueue()
-                {
-                };
-                m_qAsyncData.Initialise(ReceiveEventThread, m_strClassName);
                 //creating connect manualreset event
                 m_ConnectEventRaise = new ManualResetEvent(false);
                 m_ConnectUpdateEventRaise = new ManualResetEvent(false);
@@ -232,11 +234,13 @@ namespace Sybenex.ServiceAgent.SystemService
                 if (m_ConnectEventRaise != null)
                 {
                     m_ConnectEventRaise.Set();
+                    m_ConnectEventRaise.Close();
                     m_ConnectEventRaise = null;
                 }
                 if (m_ConnectUpdateEventRaise != null)
                 {
                     m_ConnectUpdateEventRaise.Set();
+                    m_ConnectUpdateEventRaise.Close();
                     m_ConnectUpdateEventRaise = null;
                 }
 
@@ -244,6 +248,7 @@ namespace Sybenex.ServiceAgent.SystemService
                 m_boolIsSynchronousCall = false;
                 m_boolIsUpdateSynchronousCall = false;
                 m_objSybenexConfigData = null;
+                m_objSybenexUpdateConfigData = null;
                 //restoring all the internal properties of the SybenexConfigure to initial state
                 m_strClientID = null;
                 m_strClientName = null;
@@ -704,7 +709,19 @@ namespace Sybenex.ServiceAgent.SystemService
                         return TRESULT.SRESULT_INVALID_XML;
                     }
                     objRequestData.Data = strObjData;
-                    eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRqstId);
+                    // The answer is read under the same lock, so it finds the request ID and the
+                    // flag set, and no earlier answer left the event set.
+                    lock (m_objCriticalSectionForServerCallBack)
+                    {
+                        eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRqstId);
+                        if (boolIsSyncCall && TRESULT.SRESULT_SUCCESS == eTRESULT)
+                        {
+                            //setting up variables so that event handle can recognize calls made for initialization
+                            m_ConnectEventRaise.Reset();
+                            m_lRequestID = lRqstId;
+                            m_boolIsSynchronousCall = true;
+                        }
+                    }
                     lRequestID = lRqstId;
                     if (TRESULT.SRESULT_SUCCESS != eTRESULT)
                     {
@@ -715,9 +732,6 @@ namespace Sybenex.ServiceAgent.SystemService
                     //assgin the return if the call is in async mode
                     if (boolIsSyncCall)
                     {
-                        //setting up variables so that event handle can recognize calls made for initialization
-                        m_lRequestID = lRqstId;
-                        m_boolIsSynchronousCall = true;
                         //wating for connect event
                         if (false == m_ConnectEventRaise.WaitOne(m_iServerDataFetchTimeout, false))
                         {
@@ -860,16 +874,24 @@ namespace Sybenex.ServiceAgent.SystemService
                     }
                     objRequestData.Data = strObjData;
 
-                    eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRqstId);
+                    // As in GetDataSync, the answer is read under the same lock.
+                    lock (m_objCriticalSectionForServerCallBack)
+                    {
+                        eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRqstId);
+                        if (TRESULT.SRESULT_SUCCESS == eTRESULT)
+                        {
+                            //reseting connect event
+                            m_ConnectUpdateEventRaise.Reset();
+                            m_lUpdateRequestID = lRqstId;
+                            m_boolIsUpdateSynchronousCall = true;
+                        }
+                    }
                     lRequestID = lRqstId;
                     if (TRESULT.SRESULT_SUCCESS != eTRESULT)
                     {
                         Log("SetDataSync", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "SetDataSync execution failed");
                         return eTRESULT;
                     }
-                    //reseting connect event
-                    m_lUpdateRequestID = lRqstId;
-                    m_boolIsUpdateSynchronousCall = true;
                     //waiting for connect event for SERVER_DATABASE_CONNECT_MAX_WAIT_TIME_IN_MS time
                     if (false == m_ConnectUpdateEventRaise.WaitOne(m_iServerDataSaveTimeout, false))
                     {
@@ -881,7 +903,7 @@ namespace Sybenex.ServiceAgent.SystemService
                     {
                         //reseting the connect event
                         m_ConnectUpdateEventRaise.Reset();
-                        objSybenexConfigData = m_objSybenexConfigData;
+                        objSybenexConfigData = m_objSybenexUpdateConfigData;
                         return TRESULT.SRESULT_SUCCESS;
                     }
                 }
@@ -936,16 +958,24 @@ namespace Sybenex.ServiceAgent.SystemService
                         return TRESULT.SRESULT_INVALID_XML;
                     }
                     objRequestData.Data = strObjData;
-                    eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRqstId);
+                    // As in GetDataSync, the answer is read under the same lock.
+                    lock (m_objCriticalSectionForServerCallBack)
+                    {
+                        eTRESULT = m_objManageServer.ExecuteCommand(objRequestData, out lRqstId);
+                        if (TRESULT.SRESULT_SUCCESS == eTRESULT)
+                        {
+                            //reseting connect event
+                            m_ConnectUpdateEventRaise.Reset();
+                            m_lUpdateRequestID = lRqstId;
+                            m_boolIsUpdateSynchronousCall = true;
+                        }
+                    }
                     lRequestID = lRqstId;
                     if (TRESULT.SRESULT_SUCCESS != eTRESULT)
                     {
                         Log("SetDataSync", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_ERROR, "SetDataSync execution failed");
                         return eTRESULT;
                     }
-                    //reseting connect event
-                    m_lUpdateRequestID = lRqstId;
-                    m_boolIsUpdateSynchronousCall = true;
                     //waiting for connect event for SERVER_DATABASE_CONNECT_MAX_WAIT_TIME_IN_MS time
                     if (false == m_ConnectUpdateEventRaise.WaitOne(m_iServerDataSaveTimeout, false))
                     {
@@ -957,7 +987,7 @@ namespace Sybenex.ServiceAgent.SystemService
                     {
                         //reseting the connect event
                         m_ConnectUpdateEventRaise.Reset();
-                        objSybenexConfigData = m_objSybenexConfigData;
+                        objSybenexConfigData = m_objSybenexUpdateConfigData;
                         return TRESULT.SRESULT_SUCCESS;
                     }
                 }
@@ -1409,44 +1439,48 @@ namespace Sybenex.ServiceAgent.SystemService
                 }
 
                 //Call back if sycronus call else async call
-                if (objSybenexConfigData.FunctionType == FUNCTION_TYPE.ENUM_FUNCTION_TYPE_DATA && m_boolIsUpdateSynchronousCall && m_lUpdateRequestID == objResponseData.RequestId)
+                // Taken with the lock that the synchronous calls set their request ID under.
+                lock (m_objCriticalSectionForServerCallBack)
                 {
-                    //reseting request ID
-                    m_lUpdateRequestID = 0;
-                    //reseting connect event
-                    m_objSybenexConfigData = objSybenexConfigData;
-                    //reseting syncronus call flag
-                    m_boolIsUpdateSynchronousCall = false;
-                    m_ConnectUpdateEventRaise.Set();
-                }
-                else if (objSybenexConfigData.FunctionType != FUNCTION_TYPE.ENUM_FUNCTION_TYPE_DATA && m_boolIsSynchronousCall && m_lRequestID == objResponseData.RequestId)
-                {
-                    //reseting request ID
-                    m_lRequestID = 0;
-                    //reseting connect event
-                    m_objSybenexConfigData = objSybenexConfigData;
-                    //reseting syncronus call flag
-                    m_boolIsSynchronousCall = false;
-                    m_ConnectEventRaise.Set();
-                }
-                else
-                {
-                    
-                    //start thread to fire the event to client via callback event
-                    if (OnSybenexConfigCallback != null)
+                    if (objSybenexConfigData.FunctionType == FUNCTION_TYPE.ENUM_FUNCTION_TYPE_DATA && m_boolIsUpdateSynchronousCall && m_lUpdateRequestID == objResponseData.RequestId)
                     {
-                        //firing event asynchornously
-                        //first get all the invocation list of delegates from multicast delegate
-                        Delegate[] arrdelInvocationList = OnSybenexConfigCallback.GetInvocationList();
-                        AsyncFire objFire;
-                        object[] objParams = { this, objSybenexConfigData };
-                        //call each delegates separately
-                        foreach (Delegate del in arrdelInvocationList)
+                        //reseting request ID
+                        m_lUpdateRequestID = 0;
+                        //reseting connect event
+                        m_objSybenexUpdateConfigData = objSybenexConfigData;
+                        //reseting syncronus call flag
+                        m_boolIsUpdateSynchronousCall = false;
+                        m_ConnectUpdateEventRaise.Set();
+                    }
+                    else if (objSybenexConfigData.FunctionType != FUNCTION_TYPE.ENUM_FUNCTION_TYPE_DATA && m_boolIsSynchronousCall && m_lRequestID == objResponseData.RequestId)
+                    {
+                        //reseting request ID
+                        m_lRequestID = 0;
+                        //reseting connect event
+                        m_objSybenexConfigData = objSybenexConfigData;
+                        //reseting syncronus call flag
+                        m_boolIsSynchronousCall = false;
+                        m_ConnectEventRaise.Set();
+                    }
+                    else
+                    {
+                    
+                        //start thread to fire the event to client via callback event
+                        if (OnSybenexConfigCallback != null)
                         {
-                            objFire = new AsyncFire(InvokeDelegate);
-                            objFire.BeginInvoke(del, objParams, null, null);
+                            //firing event asynchornously
+                            //first get all the invocation list of delegates from multicast delegate
+                            Delegate[] arrdelInvocationList = OnSybenexConfigCallback.GetInvocationList();
+                            AsyncFire objFire;
+                            object[] objParams = { this, objSybenexConfigData };
+                            //call each delegates separately
+                            foreach (Delegate del in arrdelInvocationList)
+                            {
+                                objFire = new AsyncFire(InvokeDelegate);
+                                objFire.BeginInvoke(del, objParams, null, null);
+                            }
+                            Log("ReceiveEventThread", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "Callback executing in Async call");
                         }
-                        Log("ReceiveEventThread", SYBENEX_LOG_TYPE.ENUM_LOG_TYPE_SIGNATURE, "Callback executing in Async call");
                     }
                 }
             }

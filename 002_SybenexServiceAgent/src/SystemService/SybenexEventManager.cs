@@ -120,6 +120,10 @@ namespace Sybenex.ServiceAgent.SystemService
                     return enResult;
                 }
 
+                // The queue is there before the subscription can hand it data.
+                m_qAsyncData = new AsyncQueue();
+                m_qAsyncData.Initialise(new AsyncQueueDelegate(ReceiveEventThread), m_strClassName);
+
                 enResult = m_objManageServer.SubscribeCB(m_strClientID, SESSION_TYPE.DataSession, new OnSybenexCBHandler(ReceiveData));
 
                 if (enResult != TRESULT.S_OK)
@@ -129,9 +133,6 @@ namespace Sybenex.ServiceAgent.SystemService
                 }
 
                 m_boolIsCleanupCalled = false;
-
-                m_qAsyncData = new AsyncQueue();
-                m_qAsyncData.Initialise(new AsyncQueueDelegate(ReceiveEventThread), m_strClassName);
 
                 return TRESULT.S_OK;
             }
@@ -506,9 +507,18 @@ namespace Sybenex.ServiceAgent.SystemService
                     objRequestData.ServiceID = SESSION_TYPE.DataSession;
                     objRequestData.OperationName = FUNCTION_TYPE.GetEventHistory;
 
-                    FormEventHistoryQuery("EventHistory", strQueryXML, out strQuery);
+                    // The query's values travel as its parameters, after the query itself.
+                    List<String> lstParameters = new List<String>();
+                    enResult = FormEventHistoryQuery("EventHistory", strQueryXML, lstParameters, out strQuery);
 
-                    objGetData.Query[0] = strQuery;
+                    if (enResult != TRESULT.S_OK)
+                    {
+                        Log("GetEventHistory", SYBENEX_LOG_TYPE.LOG_ERROR, "Query forming failed");
+                        return enResult;
+                    }
+
+                    lstParameters.Insert(0, strQuery);
+                    objGetData.Query = lstParameters.ToArray();
                     objData.Item = objGetData;
 
                     isSerializationSuccessful = SybenexXmlSerializeHelper.SerializeToXmlString(objData, ref strSerializedData);
@@ -547,13 +557,16 @@ namespace Sybenex.ServiceAgent.SystemService
         }
 
         /// <summary>
-        /// This method forms query for getting event history.
+        /// This method forms query for getting event history. Each value becomes a parameter
+        /// (@p0, @p1, ...) whose text is added to lstParameters; field names and operators are
+        /// written into the query only when they are plain names and comparison operators.
         /// </summary>
         /// <param name="strTabName">String</param>
         /// <param name="strInputXML">String</param>
+        /// <param name="lstParameters">List of String</param>
         /// <param name="strQuery">String</param>
         /// <returns>TRESULT</returns>
-        private TRESULT FormEventHistoryQuery(String strTabName, String strInputXML, out String strQuery)
+        private TRESULT FormEventHistoryQuery(String strTabName, String strInputXML, List<String> lstParameters, out String strQuery)
         {
             XmlDocument objXmlEventHistoryData = null;
 
@@ -587,11 +600,11 @@ namespace Sybenex.ServiceAgent.SystemService
                                     {
                                         if (objChildOutputNode.Name == "_otherField")
                                         {
-                                            strQuery += objChildOutputNode.Attributes.GetNamedItem("name").Value + ", ";
+                                            strQuery += QueryToken(objChildOutputNode.Attributes.GetNamedItem("name").Value, false) + ", ";
                                         }
                                         else
                                         {
-                                            strQuery += objChildOutputNode.Name + ", ";
+                                            strQuery += QueryToken(objChildOutputNode.Name, false) + ", ";
                                         }
                                     }
 
@@ -609,7 +622,8 @@ namespace Sybenex.ServiceAgent.SystemService
 
                                 foreach (XmlNode objInNode in objXMLInNode.ChildNodes)
                                 {
-                                    strQuery += objInNode.InnerText + ", ";
+                                    strQuery += "@p" + lstParameters.Count + ", ";
+                                    lstParameters.Add(objInNode.InnerText);
                                 }
 
                                 strQuery = strQuery.Substring(0, strQuery.Length - 2) + ") ";
@@ -639,11 +653,12 @@ namespace Sybenex.ServiceAgent.SystemService
                             {
                                 if (objXmlOutputNode.InnerXml == "")
                                 {
-                                    strQuery += " " + objXmlOutputNode.Attributes.GetNamedItem("name").Value + " ";
+                                    strQuery += " " + QueryToken(objXmlOutputNode.Attributes.GetNamedItem("name").Value, false) + " ";
                                 }
                                 else
                                 {
-                                    strQuery += " " + objXmlOutputNode.Attributes.GetNamedItem("name").Value + objXmlOutputNode.Attributes.GetNamedItem("operator").Value + "'" + objXmlOutputNode.InnerText.Replace("'", "''") + "' ";
+                                    strQuery += " " + QueryToken(objXmlOutputNode.Attributes.GetNamedItem("name").Value, false) + QueryToken(objXmlOutputNode.Attributes.GetNamedItem("operator").Value, true) + " @p" + lstParameters.Count + " ";
+                                    lstParameters.Add(objXmlOutputNode.InnerText);
                                 }
 
                                 break;
@@ -652,11 +667,12 @@ namespace Sybenex.ServiceAgent.SystemService
                             {
                                 if (objXmlOutputNode.InnerXml == "")
                                 {
-                                    strQuery += " " + objXmlOutputNode.Name + " ";
+                                    strQuery += " " + QueryToken(objXmlOutputNode.Name, false) + " ";
                                 }
                                 else
                                 {
-                                    strQuery += " " + objXmlOutputNode.Name + objXmlOutputNode.Attributes.GetNamedItem("operator").Value + "'" + objXmlOutputNode.InnerText.Replace("'", "''") + "' ";
+                                    strQuery += " " + QueryToken(objXmlOutputNode.Name, false) + QueryToken(objXmlOutputNode.Attributes.GetNamedItem("operator").Value, true) + " @p" + lstParameters.Count + " ";
+                                    lstParameters.Add(objXmlOutputNode.InnerText);
                                 }
 
                                 break;
@@ -675,6 +691,23 @@ namespace Sybenex.ServiceAgent.SystemService
             {
                 objXmlEventHistoryData = null;
             }
+        }
+
+        /// <summary>
+        /// Gives back a field name or an operator of the event history query, and throws for
+        /// anything but a plain name or a comparison operator.
+        /// </summary>
+        /// <param name="strToken">String</param>
+        /// <param name="boolIsOperator">Boolean</param>
+        /// <returns>String</returns>
+        private static String QueryToken(String strToken, Boolean boolIsOperator)
+        {
+            if (!System.Text.RegularExpressions.Regex.IsMatch(strToken, boolIsOperator ? "^(=|<>|!=|<|>|<=|>=)$" : @"^[A-Za-z_]\w*$"))
+            {
+                throw new ArgumentException("Invalid field name or operator :: " + strToken);
+            }
+
+            return strToken;
         }
 
         /// <summary>

@@ -230,6 +230,7 @@ namespace Sybenex.ServiceAgent.SystemService
             catch (System.Exception ex)
             {
                 Log("CleanUp", SYBENEX_LOG_TYPE.LOG_ERROR, ex.Message);                
+                tResult = TRESULT.E_COM_EXCEPTION;
             }
             return tResult;
         }

@@ -73,15 +73,16 @@ namespace Sybenex.ServiceAgent.SystemService
 
                 Log("Initialize", SYBENEX_LOG_TYPE.VERBOSE, "ENTER");
 
+                // The queue is there before the subscription can hand it data.
+                m_qAsyncData = new AsyncQueue();
+                m_qAsyncData.Initialise(new AsyncQueueDelegate(this.ReceiveEventThread), m_strClassName);
+
                 TRESULT trResult = m_objManageServer.SubscribeCB(m_strClientID, SESSION_TYPE.LOG, new OnSybenexCBHandler(ReceiveData));
                 if (trResult != TRESULT.TSR_SUCCESS)
                 {
                     Log("Initialize", SYBENEX_LOG_TYPE.ERROR, "Subscription to SybenexServer callback failed");
                     return trResult;
                 }
-
-                m_qAsyncData = new AsyncQueue();
-                m_qAsyncData.Initialise(new AsyncQueueDelegate(this.ReceiveEventThread), m_strClassName);
 
                 return TRESULT.TSR_SUCCESS;
             }

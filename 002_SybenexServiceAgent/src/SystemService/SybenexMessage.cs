@@ -103,6 +103,10 @@ namespace Sybenex.ServiceAgent.SystemService
 
                 objXMLSerializer = new SybenexXmlSerializeHelper();
 
+                // The queue is there before the subscription can hand it data.
+                m_qAsyncData = new AsyncQueue();
+                m_qAsyncData.Initialise(ReceiveEventThread, "SybenexLoggerManager");
+
                 enumTResult = m_objManageServer.SubscribeCB(m_strClientID, SESSION_TYPE.SESSION_TYPE_SYBENEX, ReceiveData);
 
                 if (enumTResult != TRESULT.TRESULT_SUCCESS)
@@ -110,8 +114,6 @@ namespace Sybenex.ServiceAgent.SystemService
                     Log("Initialize", SYBENEX_LOG_TYPE.ERROR_LOG, "Subscription to SybenexServer callback failed");
                     return enumTResult;
                 }
-                m_qAsyncData = new AsyncQueue();
-                m_qAsyncData.Initialise(ReceiveEventThread, "SybenexLoggerManager");
 
                 m_boolIsCleanupCalled = false;
                 return TRESULT.TRESULT_SUCCESS;
@@ -198,10 +200,10 @@ namespace Sybenex.ServiceAgent.SystemService
             Log("FormDataXML", SYBENEX_LOG_TYPE.ENTER, "ENTER");
             if (strXML.StartsWith("<?xml"))
             {
-                int iPos = strXML.IndexOf("\"?>");
+                int iPos = strXML.IndexOf("?>");
                 if (iPos > 0)
                 {
-                    strXML = strXML.Remove(0, iPos + 3);
+                    strXML = strXML.Remove(0, iPos + 2);
                 }
             }
             strDataXML = strDataXML + strXML + "</Data>";
@@ -477,7 +479,7 @@ namespace Sybenex.ServiceAgent.SystemService
                         if (objSybenexMessageData.Message == null)
                         {
                             Log("ReceiveEventThread", SYBENEX_LOG_TYPE.ERROR_LOG, "Serialization failed");
-                            return;
+                            objSybenexMessageData.Result = TRESULT.TRESULT_SERIALIZATION_FAILED;
                         }
                     }
                 }
@@ -486,17 +488,19 @@ namespace Sybenex.ServiceAgent.SystemService
                     objSybenexMessageData.Subject = objReceivedObjectResponse.Data;
                 }
 
-                if (OnSybenexMessageCallback != null)
+                // The subscribers are read once, so an unsubscribe meanwhile cannot leave a null handler.
+                OnSybenexMessageCallbackHandler dlgHandler = OnSybenexMessageCallback;
+                if (dlgHandler != null)
                 {
                     if (m_ServiceCallBack == SERVICE_CALLBACK_TYPE.SERVICE_CALLBACK_TYPE_SYNC)
                     {
                         Log("ReceiveEventThread", SYBENEX_LOG_TYPE.ENTER, "Callback executing in Sync call");
-                        OnSybenexMessageCallback(this, objSybenexMessageData);
+                        dlgHandler(this, objSybenexMessageData);
                     }
                     else
                     {
                         Log("ReceiveEventThread", SYBENEX_LOG_TYPE.ENTER, "Callback executing in Async call");
-                        Delegate[] delegateArray = OnSybenexMessageCallback.GetInvocationList();
+                        Delegate[] delegateArray = dlgHandler.GetInvocationList();
                         AsyncFire AsyncDelFire;
                         object[] delArgs = new object[] { this, objSybenexMessageData };
                         foreach (Delegate del in delegateArray)

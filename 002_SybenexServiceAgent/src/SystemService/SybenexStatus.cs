@@ -101,6 +101,10 @@ namespace Sybenex.ServiceAgent.SystemService
                 }
                 objXMLSerializer = new SybenexXmlSerializeHelper();
 
+                // The queue is created before the subscription, so a reply that arrives at once
+                // finds it.
+                m_qAsyncData = new AsyncQueue();
+                m_qAsyncData.Initialise(new Utilities.AsyncQueueDelegate(ReceiveEventThread), m_strClassName);
                 //********************** RegisterCallBack with bizlogic *****************
                 trResult = m_objManageServer.SubscribeCB(m_strClientID, SESSION_TYPE.STATUS_SERVICE, ReceiveData);
                 if (trResult != TRESULT.SUCCESS)
@@ -108,11 +112,6 @@ namespace Sybenex.ServiceAgent.SystemService
                     Log("Initialize", SYBENEX_LOG_TYPE.ERROR, "Subscription to SybenexServer callback failed");
                     return trResult;
                 }
-                // The queue is created after the subscription succeeds. A reply that arrives in
-                // between reaches ReceiveData while m_qAsyncData is still null; the resulting
-                // exception is logged there.
-                m_qAsyncData = new AsyncQueue();
-                m_qAsyncData.Initialise(new Utilities.AsyncQueueDelegate(ReceiveEventThread), m_strClassName);
                 m_boolIsCleanupCalled = false;
                 return Sybenex.Runtime.Types.TRESULT.SUCCESS;
             }
@@ -195,12 +194,12 @@ namespace Sybenex.ServiceAgent.SystemService
             String strDataXML = "<?xml version=\"1.0\" encoding=\"utf-8\"?> <Data xmlns=\"Sybenex.Runtime.Types\">";
             if (strXML.StartsWith("<?xml"))
             {
-                int iIdx = strXML.IndexOf("\"?>");
+                int iIdx = strXML.IndexOf("?>");
                 if (iIdx > 0)
                 {
-                    // The 3 covers the "\"?>" terminator itself, so everything up to and including
-                    // the end of the declaration is dropped.
-                    strXML = strXML.Remove(0, iIdx + 3);
+                    // The 2 covers the "?>" terminator itself, so everything up to and including
+                    // the end of the declaration is dropped, whatever its quotes and spaces.
+                    strXML = strXML.Remove(0, iIdx + 2);
                 }
             }
 
@@ -735,8 +734,10 @@ namespace Sybenex.ServiceAgent.SystemService
 					}
 				}
 
-                // With no subscribers, the built status data is discarded.
-                if (null != p)
+                // With no subscribers, the built status data is discarded. The subscribers are read
+                // once, so an unsubscribe meanwhile cannot leave a null handler.
+                OnSybenexStatusCallbackHandler dlgHandler = p;
+                if (null != dlgHandler)
                 {
                     // The dispatch mode is set through IServiceCallBack.ServiceType. In sync mode
                     // every handler runs in turn on the queue thread, and a throwing handler stops
@@ -745,13 +746,13 @@ namespace Sybenex.ServiceAgent.SystemService
                     if (m_ServiceCallBack == SERVICE_CALLBACK_TYPE.SERVICECB_SYNC)
                     {
                         Log("ReceiveEventThread", SYBENEX_LOG_TYPE.DEBUG, "Callback executing in Sync call");
-                        p(this, objStatusData);                                
+                        dlgHandler(this, objStatusData);
                     }
                     else
                     {
                         Log("ReceiveEventThread", SYBENEX_LOG_TYPE.DEBUG, "Callback executing in Async call");
                         // Polymorphically iterate over each invocation to achieve multicasting.
-                        foreach(Delegate del in p.GetInvocationList())
+                        foreach(Delegate del in dlgHandler.GetInvocationList())
                         {
                             // Create an async fire instance.
                             AsyncFire asyncCaller = new AsyncFire(InvokeDelegate);

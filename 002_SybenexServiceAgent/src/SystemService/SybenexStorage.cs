@@ -129,8 +129,8 @@ namespace Sybenex.ServiceAgent.SystemService
         /// <returns></returns>
         public TRESULT Initialize(string serverAddress, string serverPort)
         {
-            // Any failure in logger or proxy setup is written only to Trace. The method still
-            // returns TRESULT_SUCCESS, so success does not prove that objProxy exists.
+            // Any failure in logger or proxy setup is written to Trace and returned as
+            // TRESULT_ERROR_STORAGE_FAIL.
             try
             {
                 m_objLogger = null;
@@ -153,6 +153,7 @@ namespace Sybenex.ServiceAgent.SystemService
             catch (Exception e)
             {
                 System.Diagnostics.Trace.Write("Exception at SybenexStorage Initialize (string Adress) " + e.Message);
+                return TRESULT.TRESULT_ERROR_STORAGE_FAIL;
             }
 
             return TRESULT.TRESULT_SUCCESS;
@@ -368,32 +369,24 @@ namespace Sybenex.ServiceAgent.SystemService
                 Log(strMethod, SYBENEX_LOG_TYPE.ERR, ex.Message);
             }
         }
-        /// <summary>
-        /// Only cameraID and ClientGUID reach the proxy. The time and segment bounds are not
-        /// forwarded, so this returns the same results as the by-camera query.
-        /// </summary>
         public void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, int cameraID, string ClientGUID)
         {
             string strMethod = "GetClipDetailsListBySegment";
             try
             {
-                objProxy.GetClipDetailsListByCamera(cameraID, ClientGUID);
+                objProxy.GetClipDetailsListBySegment(startTime, endTime, startSegment, endSegment, cameraID, ClientGUID);
             }
             catch (Exception ex)
             {
                 Log(strMethod, SYBENEX_LOG_TYPE.ERR, ex.Message);
             }
         }
-        /// <summary>
-        /// Only the camera array and ClientGUID reach the proxy. The time and segment bounds are
-        /// not forwarded.
-        /// </summary>
         public void GetClipDetailsListBySegment(DateTime startTime, DateTime endTime, uint startSegment, uint endSegment, int[] cameraID, string ClientGUID)
         {
             string strMethod = "GetClipDetailsListBySegment";
             try
             {
-                objProxy.GetClipDetailsListByCameraArray(cameraID, ClientGUID);
+                objProxy.GetClipDetailsListBySegment(startTime, endTime, startSegment, endSegment, cameraID, ClientGUID);
             }
             catch (Exception ex)
             {

@@ -113,6 +113,12 @@ namespace Sybenex.ServiceAgent.SystemService
                     return trResult;
                 }
 
+                // initialise the queue, before the subscription can hand it data
+                m_qAsyncData = new AsyncQueue();
+                // Each dequeued item is handed to ReceiveEventThread, so listeners run off the
+                // server's callback thread.
+                m_qAsyncData.Initialise(new AsyncQueueDelegate(this.ReceiveEventThread), m_strClassName);
+
                 // builde subscriber list for callback
                 trResult = m_objManageServer.SubscribeCB(m_strClientID, 
                     SESSION_TYPE.DISTRIBUTION, new OnSybenexCBHandler(ReceiveData));
@@ -121,12 +127,6 @@ namespace Sybenex.ServiceAgent.SystemService
                     Log("Initialize", SYBENEX_LOG_TYPE.ERROR, "Subscription to SybenexServer callback failed");
                     return trResult;
                 }
-
-                // initialise the queue
-                m_qAsyncData = new AsyncQueue();
-                // Each dequeued item is handed to ReceiveEventThread, so listeners run off the
-                // server's callback thread.
-                m_qAsyncData.Initialise(new AsyncQueueDelegate(this.ReceiveEventThread), m_strClassName);
 
                 m_boolIsCleanupCalled = false;
 

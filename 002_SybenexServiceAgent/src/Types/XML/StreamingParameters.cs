@@ -823,7 +823,6 @@ namespace Sybenex.ServiceAgent.Types.XML
     		set
     		{
     			this.pausedFieldSpecified = value;
-    			this.playbackDirectionFieldSpecified = true;
     		}
     	}
 
