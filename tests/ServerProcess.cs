@@ -26,8 +26,9 @@ namespace Sybenex.Tests
         public ServerProcess()
         {
             // Mono's net.tcp keeps a pool thread blocked in a read for each open link; the tests
-            // hold many, so the pool starts with enough threads not to wait for new ones.
-            ThreadPool.SetMinThreads(100, 100);
+            // hold many (over a hundred threads by the end of a run), so the pool starts with
+            // enough threads not to wait for new ones.
+            ThreadPool.SetMinThreads(200, 200);
             LoadSettings();
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Start();
