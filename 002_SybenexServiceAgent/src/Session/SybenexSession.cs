@@ -812,8 +812,8 @@ namespace Sybenex.ServiceAgent.Session
             }
             catch (Exception exception)
             {
-                // Only the creation of a control can throw: the control it made is dropped, so a
-                // request after logon makes it anew.
+                // Making the control throws when no user is logged on: the control just made is
+                // dropped, so a request after logon makes it anew.
                 Log("GetObject", SYBENEX_LOG_TYPE.EXCEPTION, exception.Message);
                 if (SESSION_TYPE.CONTROL == eSessionType)
                 {
