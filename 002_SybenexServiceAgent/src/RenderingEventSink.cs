@@ -17,255 +17,22 @@ namespace Sybenex.ServiceAgent
     internal class RenderingEventSink : MarshalByRefObject, IRenderingServerEventSink
     {
         /// <summary>
-        /// One delegate field per event kind; the matching handler enqueues only while its field is
-        /// non-null, so messages with no subscriber are dropped at once.
+        /// One event per event kind; the matching handler enqueues only while its event has a
+        /// subscriber, so messages with no subscriber are dropped at once.
         /// </summary>
-        private RenderingEvent m_OnServerEvent;
-        private RenderingEvent m_OnClientEvent;
-        private RenderingEvent m_OnStreamDeviceEvent;
-        private RenderingEvent m_OnRendererEvent;
-        private RenderingEvent m_OnClipRendererEvent;
-        private RenderingEvent m_OnClipManagerEvent;
-        private RenderingEvent m_OnImageEditorEvent;
-        private RenderingEvent m_OnClipWriterEvent;
+        public event RenderingEvent _OnServerEvent;
+        public event RenderingEvent _OnClientEvent;
+        public event RenderingEvent _OnStreamDeviceEvent;
+        public event RenderingEvent _OnRendererEvent;
+        public event RenderingEvent _OnClipRendererEvent;
+        public event RenderingEvent _OnClipManagerEvent;
+        public event RenderingEvent _OnImageEditorEvent;
+        public event RenderingEvent _OnClipWriterEvent;
         /// <summary>
         /// Set to null by Cleanup; any handler that runs after Cleanup and finds a subscriber will
         /// hit a null reference.
         /// </summary>
         private AsyncQueue AsyncExecution;
-
-        /// <summary>
-        /// Lock-free subscribe: build the combined delegate from a snapshot and publish it only if
-        /// the field still holds that snapshot, otherwise retry with the newer value. A concurrent
-        /// add or remove is never lost.
-        /// </summary>
-        public event RenderingEvent _OnServerEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnServerEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    // CompareExchange returns the value it found; it equals comparand only when
-                    // the swap took place, which ends the loop.
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnServerEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            // Same compare-and-swap retry as add; removing a handler that is not in the list
-            // leaves the field unchanged.
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnServerEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnServerEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
-
-        public event RenderingEvent _OnClientEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnClientEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClientEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnClientEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClientEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
-
-        public event RenderingEvent _OnStreamDeviceEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnStreamDeviceEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnStreamDeviceEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnStreamDeviceEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnStreamDeviceEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
-
-        public event RenderingEvent _OnRendererEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnRendererEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnRendererEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnRendererEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnRendererEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
-
-        public event RenderingEvent _OnClipRendererEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnClipRendererEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClipRendererEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnClipRendererEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClipRendererEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
-
-        public event RenderingEvent _OnClipManagerEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnClipManagerEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClipManagerEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnClipManagerEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClipManagerEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
-
-        public event RenderingEvent _OnImageEditorEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnImageEditorEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnImageEditorEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnImageEditorEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnImageEditorEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
-
-        public event RenderingEvent _OnClipWriterEvent
-        {
-            add
-            {
-                RenderingEvent previousValue = this.m_OnClipWriterEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Combine(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClipWriterEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-            remove
-            {
-                RenderingEvent previousValue = this.m_OnClipWriterEvent;
-                RenderingEvent comparand;
-                do
-                {
-                    comparand = previousValue;
-                    RenderingEvent value2 = (RenderingEvent)Delegate.Remove(comparand, value);
-                    previousValue = Interlocked.CompareExchange<RenderingEvent>(ref this.m_OnClipWriterEvent, value2, comparand);
-                }
-                while (previousValue != comparand);
-            }
-        }
 
         /// <summary>
         /// The queue calls ProcessMessages for each item, in order, on one thread named "Rendering
@@ -313,7 +80,7 @@ namespace Sybenex.ServiceAgent
         /// </summary>
         public void ServerEventHandler(string EventMsg)
         {
-            if (m_OnServerEvent != null)
+            if (_OnServerEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.SERVER_EVENT, EventMsg));
             }
@@ -321,7 +88,7 @@ namespace Sybenex.ServiceAgent
 
         public void ClientEventHandler(string EventMsg)
         {
-            if (m_OnClientEvent != null)
+            if (_OnClientEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIENT_EVENT, EventMsg));
             }
@@ -338,7 +105,7 @@ namespace Sybenex.ServiceAgent
 
         public void StreamDeviceEventHandler(string EventMsg)
         {
-            if (m_OnStreamDeviceEvent != null)
+            if (_OnStreamDeviceEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.DEVICE_EVENT, EventMsg));
             }
@@ -346,7 +113,7 @@ namespace Sybenex.ServiceAgent
 
         public void RendererEventHandler(string EventMsg)
         {
-            if (m_OnRendererEvent != null)
+            if (_OnRendererEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.DEVICE_RENDERER_EVENT, EventMsg));
             }
@@ -354,7 +121,7 @@ namespace Sybenex.ServiceAgent
 
         public void ImageEditorHandler(string EventMsg)
         {
-            if (m_OnImageEditorEvent != null)
+            if (_OnImageEditorEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.IMAGE_EDITOR_EVENT, EventMsg));
             }
@@ -362,7 +129,7 @@ namespace Sybenex.ServiceAgent
 
         public void ClipManagerHandler(string EventMsg)
         {
-            if (m_OnClipManagerEvent != null)
+            if (_OnClipManagerEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIP_MANAGER_EVENT, EventMsg));
             }
@@ -370,7 +137,7 @@ namespace Sybenex.ServiceAgent
 
         public void ClipRendererHandler(string EventMsg)
         {
-            if (m_OnClipRendererEvent != null)
+            if (_OnClipRendererEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIP_RENDERER_EVENT, EventMsg));
             }
@@ -378,7 +145,7 @@ namespace Sybenex.ServiceAgent
 
         public void ClipWriterEventHandler(string EventMsg)
         {
-            if (m_OnClipWriterEvent != null)
+            if (_OnClipWriterEvent != null)
             {
                 AsyncExecution?.EnqueueData(new EventMsg(enumEventType.CLIP_WRITER_EVENT, EventMsg));
             }
@@ -398,36 +165,36 @@ namespace Sybenex.ServiceAgent
                     case enumEventType.SERVER_EVENT :
                         // The field is read twice; an unsubscribe between the check and the call
                         // can leave a null delegate, and that is caught by the catch below.
-                        if(m_OnServerEvent != null)
-                            m_OnServerEvent(enventMessage.Message);
+                        if(_OnServerEvent != null)
+                            _OnServerEvent(enventMessage.Message);
                         break;
                     case enumEventType.DEVICE_RENDERER_EVENT:
-                        if (m_OnRendererEvent != null)
-                            m_OnRendererEvent(enventMessage.Message);
+                        if (_OnRendererEvent != null)
+                            _OnRendererEvent(enventMessage.Message);
                         break;
                     case enumEventType.CLIP_RENDERER_EVENT:
-                        if (m_OnClipRendererEvent != null)
-                            m_OnClipRendererEvent(enventMessage.Message);
+                        if (_OnClipRendererEvent != null)
+                            _OnClipRendererEvent(enventMessage.Message);
                         break;
                     case enumEventType.CLIP_WRITER_EVENT:
-                        if (m_OnClipWriterEvent != null)
-                            m_OnClipWriterEvent(enventMessage.Message);
+                        if (_OnClipWriterEvent != null)
+                            _OnClipWriterEvent(enventMessage.Message);
                         break;
                     case enumEventType.DEVICE_EVENT:
-                        if (m_OnStreamDeviceEvent != null)
-                            m_OnStreamDeviceEvent(enventMessage.Message);
+                        if (_OnStreamDeviceEvent != null)
+                            _OnStreamDeviceEvent(enventMessage.Message);
                         break;
                     case enumEventType.CLIENT_EVENT:
-                        if (m_OnClientEvent != null)
-                            m_OnClientEvent(enventMessage.Message);
+                        if (_OnClientEvent != null)
+                            _OnClientEvent(enventMessage.Message);
                         break;
                     case enumEventType.CLIP_MANAGER_EVENT:
-                        if (m_OnClipManagerEvent != null)
-                            m_OnClipManagerEvent(enventMessage.Message);
+                        if (_OnClipManagerEvent != null)
+                            _OnClipManagerEvent(enventMessage.Message);
                         break;
                     case enumEventType.IMAGE_EDITOR_EVENT:
-                        if (m_OnImageEditorEvent != null)
-                            m_OnImageEditorEvent(enventMessage.Message);
+                        if (_OnImageEditorEvent != null)
+                            _OnImageEditorEvent(enventMessage.Message);
                         break;
                     default:
                         break;

@@ -42,52 +42,12 @@ namespace Sybenex.ServiceAgent.Controller
         private long m_lKeyboardID = -1;
         #endregion
 
-        #region PRIVATE_EVENT_MEMBER
+        #region PRIVATE_EVENTS
         /// <summary>
-        /// One delegate field is shared by every SybenexControl instance, so a handler subscribed
+        /// One delegate list is shared by every SybenexControl instance, so a handler subscribed
         /// through any instance is in the same static invocation list for all of them.
         /// </summary>
-        private static OnSybenexControlCallbackHandler m_dlgOnSybenexControlCallback = null;
-        #endregion
-
-        #region PRIVATE_EVENTS
-        public static event OnSybenexControlCallbackHandler OnSybenexControlCallback
-        {
-            add
-            {
-                OnSybenexControlCallbackHandler objOnSybenexControlCallbackHandler = m_dlgOnSybenexControlCallback;
-                OnSybenexControlCallbackHandler objPreviousOnSybenexControlCallbackHandler;
-                // This is a lock-free add. Read the current list, build the combined list, then
-                // publish it only if the field still holds what was read. If another thread
-                // changed it in between, CompareExchange returns the newer list and the loop
-                // retries with it, so no concurrent subscription is lost.
-                do {
-                    objPreviousOnSybenexControlCallbackHandler = objOnSybenexControlCallbackHandler;
-                    // Delegate.Combine with a null previous list yields just the new handler.
-                    // Combining the same handler twice gives a list where it is invoked twice.
-                    OnSybenexControlCallbackHandler objCombinedOnSybenexControlCallbackHandler = (OnSybenexControlCallbackHandler)Delegate.Combine(objPreviousOnSybenexControlCallbackHandler, value);
-                    objOnSybenexControlCallbackHandler = System.Threading.Interlocked.CompareExchange <OnSybenexControlCallbackHandler> (ref m_dlgOnSybenexControlCallback, objCombinedOnSybenexControlCallbackHandler, objPreviousOnSybenexControlCallbackHandler);
-                } 
-                while ((object)objOnSybenexControlCallbackHandler != (object)objPreviousOnSybenexControlCallbackHandler);
-            }
-
-            remove
-            {
-                OnSybenexControlCallbackHandler objOnSybenexControlCallbackHandler = m_dlgOnSybenexControlCallback;
-                OnSybenexControlCallbackHandler objPreviousOnSybenexControlCallbackHandler;
-                // This is the same compare-and-retry loop as add, so a concurrent add or remove is
-                // not overwritten.
-                do {
-                    objPreviousOnSybenexControlCallbackHandler = objOnSybenexControlCallbackHandler;
-                    // Delegate.Remove takes out the last occurrence of the handler. If the handler
-                    // is not in the list, the list comes back unchanged. Removing the only handler
-                    // leaves null.
-                    OnSybenexControlCallbackHandler objRemovedOnSybenexControlCallbackHandler = (OnSybenexControlCallbackHandler)Delegate.Remove(objPreviousOnSybenexControlCallbackHandler, value);
-                    objOnSybenexControlCallbackHandler = System.Threading.Interlocked.CompareExchange <OnSybenexControlCallbackHandler> (ref m_dlgOnSybenexControlCallback, objRemovedOnSybenexControlCallbackHandler, objPreviousOnSybenexControlCallbackHandler);
-                } 
-                while ((object)objOnSybenexControlCallbackHandler != (object)objPreviousOnSybenexControlCallbackHandler);
-            }
-        }
+        public static event OnSybenexControlCallbackHandler OnSybenexControlCallback;
         #endregion
 
         #region Properties

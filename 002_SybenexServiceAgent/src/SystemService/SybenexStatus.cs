@@ -21,9 +21,6 @@ namespace Sybenex.ServiceAgent.SystemService
         private ISybenexLogger m_objLogger;
         private XMLHandler m_objXMLHandler;
         private SybenexXmlSerializeHelper objXMLSerializer;
-        #region variables related to store status callback delegates.
-        private OnSybenexStatusCallbackHandler p;
-        #endregion
         private const string m_strClassName = "SybenexStatus";
         private const string m_strColon = ":";
 		private AsyncQueue m_qAsyncData;
@@ -518,46 +515,7 @@ namespace Sybenex.ServiceAgent.SystemService
             return Sybenex.Runtime.Types.TRESULT.SUCCESS;
         }
 
-        public event OnSybenexStatusCallbackHandler OnSybenexStatusCallback
-        {
-            add
-            {
-                // Lock-free subscribe. The loop builds a new combined delegate from a snapshot of
-                // p and publishes it only if p still equals that snapshot. If another thread
-                // changed p in between, CompareExchange returns the newer value and the loop
-                // retries, so no concurrent add or remove is lost.
-                OnSybenexStatusCallbackHandler dlgHandler = p;
-                OnSybenexStatusCallbackHandler dlgPrevHandler;
-                do
-                {
-                    dlgPrevHandler = dlgHandler;
-                    OnSybenexStatusCallbackHandler dlgNewHandler = (OnSybenexStatusCallbackHandler)
-                        System.Delegate.Combine(dlgPrevHandler, value);
-                    dlgHandler = System.Threading.Interlocked
-                        .CompareExchange<OnSybenexStatusCallbackHandler>(
-                        ref p, dlgNewHandler, dlgPrevHandler);
-                }
-                while ((Object)dlgHandler != (Object)dlgPrevHandler);
-            }
-            remove
-            {
-                OnSybenexStatusCallbackHandler dlgHandler = p;
-                // Same lock-free retry as the add accessor, using Delegate.Remove. Removing a
-                // handler that was never added leaves the list unchanged, and removing the last
-                // one sets p to null.
-                OnSybenexStatusCallbackHandler dlgPrevHandler;
-                do
-                {
-                    dlgPrevHandler = dlgHandler;
-                    OnSybenexStatusCallbackHandler dlgNewHandler = (OnSybenexStatusCallbackHandler)
-                        System.Delegate.Remove(dlgPrevHandler, value);
-                    dlgHandler = System.Threading.Interlocked
-                        .CompareExchange<OnSybenexStatusCallbackHandler>(
-                        ref p, dlgNewHandler, dlgPrevHandler);
-                }
-                while ((Object)dlgHandler != (Object)dlgPrevHandler);
-            }
-        }               
+        public event OnSybenexStatusCallbackHandler OnSybenexStatusCallback;
        
         /// <summary>
         /// Not exposed to COM. The Data wrapper is serialized with a null Item, so the request
@@ -736,7 +694,7 @@ namespace Sybenex.ServiceAgent.SystemService
 
                 // With no subscribers, the built status data is discarded. The subscribers are read
                 // once, so an unsubscribe meanwhile cannot leave a null handler.
-                OnSybenexStatusCallbackHandler dlgHandler = p;
+                OnSybenexStatusCallbackHandler dlgHandler = OnSybenexStatusCallback;
                 if (null != dlgHandler)
                 {
                     // The dispatch mode is set through IServiceCallBack.ServiceType. In sync mode
