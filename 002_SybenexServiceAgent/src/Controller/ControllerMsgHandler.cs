@@ -199,7 +199,6 @@ namespace Sybenex.ServiceAgent.Controller
                 objXMLDoc.XmlResolver = null;
                 objXMLDoc.Load(GetKeyCodesXMLPath());
 
-                int iIndex = 0;
                 // Only the keycode table is cleared. The other four tables are not, so calling
                 // this twice without Initialize throws on duplicate keys.
                 htblKeyCodes.Clear();
@@ -209,7 +208,6 @@ namespace Sybenex.ServiceAgent.Controller
                     // text. A repeated index makes Add throw, and loading then fails with
                     // E_CONFIG_FILE.
                     htblKeyCodes.Add(long.Parse(objXMLChildofElem.Attributes.GetNamedItem("index").Value), long.Parse(objXMLChildofElem.InnerXml));
-                    iIndex++;
                 }
 
                 //Load values to hash tables from database resultset
@@ -364,7 +362,7 @@ namespace Sybenex.ServiceAgent.Controller
         }
 
         /// <summary>
-        /// Same shape with value 0, which is used for the halt command 702.
+        /// Same shape with value 0, which is used for the halt command PTZ_HALT.
         /// </summary>
         private string FormPTZHaltPacket(long lNumber)
         {
@@ -409,7 +407,7 @@ namespace Sybenex.ServiceAgent.Controller
         private void ParseAndFormDataPacket(long lNumber, out string strPacket)
         {
 
-            long lSourceNum = (long)lNumber;
+            long lSourceNum = lNumber;
             // Stays null only if an exception stops the loop before its first pass; the caller
             // checks for this null.
             strPacket = null;
@@ -419,7 +417,7 @@ namespace Sybenex.ServiceAgent.Controller
                 do
                 {
                     strPacket = FormDataPacket(lSourceNum % 10 + lNumbersStartIndex) + strPacket;
-                    lSourceNum = (long)(lSourceNum / 10);
+                    lSourceNum = lSourceNum / 10;
                 }
                 while (lSourceNum > 0);
             }
@@ -448,36 +446,35 @@ namespace Sybenex.ServiceAgent.Controller
             {
                 for (int i = 0; i < objMessage.Length; i++)
                 {
-                    // Commands 102 to 107 carry their speed as the value in the keycode line
-                    // itself, so the speed is not sent again as digits below.
-                    if (objMessage[i].lCommand == 102L
-                        || objMessage[i].lCommand == 103L
-                        || objMessage[i].lCommand == 104L
-                        || objMessage[i].lCommand == 105L
-                        || objMessage[i].lCommand == 106L
-                        || objMessage[i].lCommand == 107L)
+                    // The directions LEFT to OUT carry their speed as the value in the keycode
+                    // line itself, so the speed is not sent again as digits below.
+                    if (objMessage[i].lCommand == (long)SYBENEX_CONTROL_DIRECTION.LEFT
+                        || objMessage[i].lCommand == (long)SYBENEX_CONTROL_DIRECTION.RIGHT
+                        || objMessage[i].lCommand == (long)SYBENEX_CONTROL_DIRECTION.UP
+                        || objMessage[i].lCommand == (long)SYBENEX_CONTROL_DIRECTION.DOWN
+                        || objMessage[i].lCommand == (long)SYBENEX_CONTROL_DIRECTION.IN
+                        || objMessage[i].lCommand == (long)SYBENEX_CONTROL_DIRECTION.OUT)
                     {
                         bVariable = false;
                         strTemp = FormDataPacket_WithSpeed(objMessage[i].lCommand, objMessage[i].lSpeed);
                     }
-                    else if (objMessage[i].lCommand == 702L)
+                    else if (objMessage[i].lCommand == (long)SYBENEX_CONTROL_COMMAND.PTZ_HALT)
                     {
-                        // The halt line is sent with value 0, and 702 is also left out of the
-                        // footer further down.
+                        // The halt line is sent with value 0, and PTZ_HALT is also left out of
+                        // the footer further down.
                         bVariable = false;
-                        strTemp = FormPTZHaltPacket(702L);
+                        strTemp = FormPTZHaltPacket((long)SYBENEX_CONTROL_COMMAND.PTZ_HALT);
                     }
-                        // If PanTilt combined command is to be send as two seperate PanTilt commands
-                    else if (objMessage[i].lCommand == 706L)
+                    else if (objMessage[i].lCommand == (long)SYBENEX_CONTROL_COMMAND.PRESET_SET)
                     {
-                        // Command 706 is sent as keycode 705 followed by 706. objPTZHalt only
-                        // holds the 705 command number.
+                        // PRESET_SET is sent as the PRESET key followed by its own. objPreset only
+                        // holds the PRESET command number.
                         bVariable = false;
-                        structMessage objPTZHalt = new structMessage();
-                        objPTZHalt.Initialize();
-                        objPTZHalt.lCommand = 705L;
+                        structMessage objPreset = new structMessage();
+                        objPreset.Initialize();
+                        objPreset.lCommand = (long)SYBENEX_CONTROL_COMMAND.PRESET;
 
-                        strTemp = FormDataPacket(objPTZHalt.lCommand);
+                        strTemp = FormDataPacket(objPreset.lCommand);
                         strPacket += strTemp;
                         strTemp = null;
 
@@ -543,19 +540,19 @@ namespace Sybenex.ServiceAgent.Controller
                         }
                     }
 
-                    // Commands 102 to 111 and 702 get no trailing 850 press/release pair; every
-                    // other command gets one.
-                    if (objMessage[i].lCommand != 102L
-                        && objMessage[i].lCommand != 103L
-                        && objMessage[i].lCommand != 104L
-                        && objMessage[i].lCommand != 105L
-                        && objMessage[i].lCommand != 106L
-                        && objMessage[i].lCommand != 107L
-                        && objMessage[i].lCommand != 108L
-                        && objMessage[i].lCommand != 109L
-                        && objMessage[i].lCommand != 110L
-                        && objMessage[i].lCommand != 111L
-                        && objMessage[i].lCommand != 702L)
+                    // The directions LEFT to FAR and PTZ_HALT get no trailing 850 press/release
+                    // pair; every other command gets one.
+                    if (objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.LEFT
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.RIGHT
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.UP
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.DOWN
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.IN
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.OUT
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.OPEN
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.CLOSE
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.NEAR
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_DIRECTION.FAR
+                        && objMessage[i].lCommand != (long)SYBENEX_CONTROL_COMMAND.PTZ_HALT)
                     {
                         strPacket += Footer();
                     }
@@ -923,7 +920,7 @@ namespace Sybenex.ServiceAgent.Controller
                 Array.Copy(D.Buff, 0, serializablePacket, 0, D.Len);
 
                 IntPtr p = IntPtr.Zero;
-                int iRawsizeLen = (int)(D.Len - iTrackRawSize);
+                int iRawsizeLen = D.Len - iTrackRawSize;
                 p = Marshal.AllocHGlobal(iRawsizeLen);
                 Marshal.Copy(serializablePacket, iTrackRawSize, p, iRawsizeLen);
                 objSybenexControlData.MonitorData = (SybenexMonitorData)Marshal.PtrToStructure(p, typeof(SybenexMonitorData));
