@@ -211,8 +211,8 @@ namespace Sybenex.ServiceAgent.Session
                 m_objControllerConnectInfo = new ControllerConnectInfo();
                 m_objServerConnectInfo = new ServerConnectInfo();
 
-                Hashtable reconnectParamTable;
-                SybenexAppSettings.TryGetSection("CoreInterfaceSettings", out reconnectParamTable);
+                Hashtable coreInterfaceTable;
+                SybenexAppSettings.TryGetSection("CoreInterfaceSettings", out coreInterfaceTable);
 
                 Hashtable hProductVersionTable;
                 SybenexAppSettings.TryGetSection("ProductVersion", out hProductVersionTable);
@@ -223,16 +223,16 @@ namespace Sybenex.ServiceAgent.Session
                 // A missing CoreInterfaceSettings or ProductVersion section, or a missing key,
                 // throws here and is caught by the outer handler, which reports
                 // TR_FILE_PATH_NOT_FOUND.
-                m_strSchemaPath = reconnectParamTable["SybenexInterfaceXsd"].ToString();
-                m_strKeyCodesXMLPath = reconnectParamTable["KeyCodesXml"].ToString();
+                m_strSchemaPath = coreInterfaceTable["SybenexInterfaceXsd"].ToString();
+                m_strKeyCodesXMLPath = coreInterfaceTable["KeyCodesXml"].ToString();
                 m_objManageServer.ClientVersion = hProductVersionTable["Default"].ToString();
 
                 // A failed cast is only traced, so whichever timeouts were read before the failure
                 // keep their new value and the rest keep the defaults.
                 try
                 {
-                    m_iServerDataFetchTimeout = (Int32)reconnectParamTable["ServerDataFetchTimeout"];
-                    m_iServerDataSaveTimeout = (Int32)reconnectParamTable["ServerDataSaveTimeout"];
+                    m_iServerDataFetchTimeout = (Int32)coreInterfaceTable["ServerDataFetchTimeout"];
+                    m_iServerDataSaveTimeout = (Int32)coreInterfaceTable["ServerDataSaveTimeout"];
                 }
                 catch (Exception exception)
                 {
@@ -241,9 +241,9 @@ namespace Sybenex.ServiceAgent.Session
 
                 // Convert.ToInt32 turns a missing key into 0, so an absent ping or reconnect
                 // setting silently becomes zero rather than failing.
-                m_objManageServer.PingInterval = Convert.ToInt32(reconnectParamTable["PingInterval"]);
-                m_objManageServer.ReconnectCount = Convert.ToInt32(reconnectParamTable["ReconnectCount"]);
-                m_objManageServer.ReconnectInterval = Convert.ToInt32(reconnectParamTable["ReconnectInterval"]);
+                m_objManageServer.PingInterval = Convert.ToInt32(coreInterfaceTable["PingInterval"]);
+                m_objManageServer.ReconnectCount = Convert.ToInt32(coreInterfaceTable["ReconnectCount"]);
+                m_objManageServer.ReconnectInterval = Convert.ToInt32(coreInterfaceTable["ReconnectInterval"]);
 
                 // Any missing controller key leaves that value and all after it at 0, and those
                 // zeros are passed on to the control sub-service.
@@ -420,8 +420,8 @@ namespace Sybenex.ServiceAgent.Session
             {
                 if (TRESULT.TR_OK == m_objXMLHandler.ValidateXML(strXML))
                 {
-                    m_objSessionConnectInfo = ((SessionConnectInfo)(object)
-                        (SybenexXmlSerializeHelper.DeserializeXmlString(strXML, typeof(SessionConnectInfo))));
+                    m_objSessionConnectInfo = (SessionConnectInfo)
+                        SybenexXmlSerializeHelper.DeserializeXmlString(strXML, typeof(SessionConnectInfo));
 
                     m_objControllerConnectInfo= m_objSessionConnectInfo.ControllerConnectInfo;
 

@@ -206,7 +206,7 @@ namespace Sybenex.ServiceAgent.SystemService
                 // The connection thread handles connect, reconnect and ping in turn. Because of
                 // this, a ping and a reconnect never run at the same time.
                 mServerConectionThread.Initialize(NUMBER_CONNECTION_EVENT,
-                    (int)System.Threading.Timeout.Infinite,
+                    System.Threading.Timeout.Infinite,
                     ApartmentState.MTA, ThreadPriority.AboveNormal);
                 mServerConectionThread.SetEventCallbackFunction(RAISE_CONNECT_EVENT,
                     new Sybenex.Utilities.EventCallbackDelegate(OnServerConnect));
@@ -217,7 +217,7 @@ namespace Sybenex.ServiceAgent.SystemService
 
                 // Logoff runs on its own thread, so it can go ahead while the connection thread is
                 // busy waiting for a ping or reconnect.
-                mServerDisconnectThread.Initialize(1, (int)System.Threading.Timeout.Infinite,
+                mServerDisconnectThread.Initialize(1, System.Threading.Timeout.Infinite,
                     ApartmentState.STA, ThreadPriority.AboveNormal);
                 mServerDisconnectThread.SetEventCallbackFunction(RAISE_DISCONNECT_EVENT,
                     new Sybenex.Utilities.EventCallbackDelegate(OnServerDisconnect));

@@ -63,7 +63,7 @@ namespace Sybenex.ServiceAgent.SystemService
                 trResult = mRuntimeDataCollection.GetData("Sybenex.ServiceAgent.SystemService.ManageServer", ref irData);
                 if (trResult == TRESULT.FAILED)
                 {
-                    m_objManageServer = (ISybenexExecuteServer)new ManageServer();
+                    m_objManageServer = new ManageServer();
                     mRuntimeDataCollection.AddData(((IRuntimeData)m_objManageServer).DataType, (IRuntimeData)m_objManageServer);
                     trResult = mRuntimeDataCollection.GetData(((IRuntimeData)m_objManageServer).DataType, ref irData);
                 }
