@@ -51,7 +51,7 @@ namespace Sybenex.ServiceAgent.SystemService
         private long m_lOperatorID = -1;
         private string m_strPIN;
         private string m_strIPAddress;
-        private long m_strPortNum = -1;
+        private long m_lPortNum = -1;
         private long lMonitorNumber = -1;
         /// <summary>
         /// This event notifies the registered clients whenever data is received from the Controller
@@ -231,7 +231,7 @@ namespace Sybenex.ServiceAgent.SystemService
         }
         #endregion
 
-        public TRESULT Connect(long lKeyBoardID, long lOperatorID, string strPIN, string strIPAddress, long strPortNum)
+        public TRESULT Connect(long lKeyBoardID, long lOperatorID, string strPIN, string strIPAddress, long lPortNum)
         {
             TRESULT eTRetVal = TRESULT.S_OK;
             try
@@ -241,7 +241,7 @@ namespace Sybenex.ServiceAgent.SystemService
                 m_lOperatorID = lOperatorID;
                 m_strPIN = strPIN;
                 m_strIPAddress = strIPAddress;
-                m_strPortNum = strPortNum;
+                m_lPortNum = lPortNum;
                 Log("Connect", SYBENEX_LOG_TYPE.ERROR, "Before calling calling reconnect Workstation full name -> "+ m_strIPAddress);
                 if (null == m_thReconnect)
                 {
@@ -264,7 +264,7 @@ namespace Sybenex.ServiceAgent.SystemService
             return (eTRetVal);
         }
         //method to initiate connection to controller
-        public TRESULT ControllerConnect(long lKeyBoardID, long lOperatorID, string strPIN, string strIPAddress, long strPortNum)
+        public TRESULT ControllerConnect(long lKeyBoardID, long lOperatorID, string strPIN, string strIPAddress, long lPortNum)
         {
             TRESULT eTRetVal = TRESULT.S_OK;
             eReadState = READ_STATE.READ_STATE_CONNECT;
@@ -1083,7 +1083,7 @@ namespace Sybenex.ServiceAgent.SystemService
                                 }
                                 
                                     Log("Reconnect", SYBENEX_LOG_TYPE.ERROR, "Before calling ControllerConnect Workstation full name -> " + m_strIPAddress);
-                                    ControllerConnect(m_lKeyBoardID, m_lOperatorID, m_strPIN, m_strIPAddress, m_strPortNum);
+                                    ControllerConnect(m_lKeyBoardID, m_lOperatorID, m_strPIN, m_strIPAddress, m_lPortNum);
                                 Thread.Sleep(m_iReconnectInterval);
                             }
                         }
@@ -1123,7 +1123,7 @@ namespace Sybenex.ServiceAgent.SystemService
                                 }
                                 
                                     Log("Reconnect", SYBENEX_LOG_TYPE.ERROR, "Before calling ControllerConnect Workstation full name -> " + m_strIPAddress);
-                                    ControllerConnect(m_lKeyBoardID, m_lOperatorID, m_strPIN, m_strIPAddress, m_strPortNum);
+                                    ControllerConnect(m_lKeyBoardID, m_lOperatorID, m_strPIN, m_strIPAddress, m_lPortNum);
                             }
                         }
 

@@ -82,22 +82,22 @@ namespace Sybenex.ServiceAgent.SystemService
                 mRuntimeDataCollection = eRuntimeDataCollection;
 
                 TRESULT enResult;
-                IRuntimeData nenData = null;
+                IRuntimeData objRuntimeData = null;
 
-                if (mRuntimeDataCollection.GetData("Sybenex.ServiceAgent.SystemService.ManageServer", ref nenData) == TRESULT.S_FALSE)
+                if (mRuntimeDataCollection.GetData("Sybenex.ServiceAgent.SystemService.ManageServer", ref objRuntimeData) == TRESULT.S_FALSE)
                 {
                     m_objManageServer = new ManageServer();
                     mRuntimeDataCollection.AddData(((IRuntimeData)m_objManageServer).DataType, (IRuntimeData)m_objManageServer);
-                    mRuntimeDataCollection.GetData(((IRuntimeData)m_objManageServer).DataType, ref nenData);
+                    mRuntimeDataCollection.GetData(((IRuntimeData)m_objManageServer).DataType, ref objRuntimeData);
                 }
 
-                if (nenData == null)
+                if (objRuntimeData == null)
                 {
                     m_objManageServer = new ManageServer();
                 }
                 else
                 {
-                    m_objManageServer = (ManageServer)nenData;
+                    m_objManageServer = (ManageServer)objRuntimeData;
                 }
 
                 m_strClientID = strClientID;

@@ -99,15 +99,15 @@ namespace Sybenex.ServiceAgent.SystemService
         /// <summary>
         /// initialize
         /// </summary>
-        /// <param name="mRuntimeDataCollection">configuration data</param>
-        /// <param name="m_strClientID">Client's ID</param>
-        /// <param name="m_strClientName">Client's name</param>
-        /// <param name="m_strSchemaPath">Schema path</param>
+        /// <param name="eRuntimeDataCollection">configuration data</param>
+        /// <param name="strClientID">Client's ID</param>
+        /// <param name="strClientName">Client's name</param>
+        /// <param name="strSchemaPath">Schema path</param>
         /// <returns>Status of the call</returns>
-        internal TRESULT Initialize(ref IEnumRuntimeData mRuntimeDataCollection,
-            string m_strClientID,
-            string m_strClientName,
-            string m_strSchemaPath)
+        internal TRESULT Initialize(ref IEnumRuntimeData eRuntimeDataCollection,
+            string strClientID,
+            string strClientName,
+            string strSchemaPath)
         {
             // This overload returns success without reading any of its arguments. The catch can be
             // reached only if the return itself throws.
