@@ -63,13 +63,11 @@ namespace Sybenex.Licensing.BraneRix
         {
             try
             {
-                Assembly assmbly = Assembly.LoadFrom(assemblyPath);
+                Assembly assembly = Assembly.LoadFrom(assemblyPath);
                 // If the type name is not found, null is returned and the instance creation then
                 // throws, landing in the catch.
-                Type type = assmbly.GetType(typeName);
-                object _driverObject = (ILicenseAdapter)Activator.CreateInstance(type);
-                ILicenseAdapter recInst = (ILicenseAdapter)_driverObject;
-                return recInst;
+                Type type = assembly.GetType(typeName);
+                return (ILicenseAdapter)Activator.CreateInstance(type);
             }
             catch (Exception ex)
             {
