@@ -934,7 +934,7 @@ namespace Sybenex.ServiceAgent.Controller
                 structMessageList[0].lSourceNum = lDestinationNum;
 
                 structMessageList[1].Initialize();
-                structMessageList[1].lCommand = (int) (seqOperation);;
+                structMessageList[1].lCommand = (int) (seqOperation);
                 structMessageList[1].lSourceNum = lSequenceNum;
 
                 TRESULT tRetVal = objController.ExecuteCommand(structMessageList);
